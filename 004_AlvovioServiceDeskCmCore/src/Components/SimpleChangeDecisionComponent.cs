@@ -9,6 +9,7 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
 
     using LogicBase.Core;
     using LogicBase.Core.Data;
+    using LogicBase.Core.PropertySheets;
     using LogicBase.Components.Ensemble;
     
     /// <summary>

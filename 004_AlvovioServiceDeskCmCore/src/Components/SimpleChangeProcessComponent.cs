@@ -112,15 +112,15 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
                 SetWebServiceRelativeUrl(_serviceUrlIndex[typeof(T)]);
 
                 _proxy.Url = GetWebServiceUrl(data);
-                _proxy.Timeout = Timeout.GetValue(data);
+                _proxy.Timeout = (int)Timeout.GetValue(data);
 
                 if (UseProxy)
                 {
-                    _proxy.Proxy = new WebProxy(ProxyServer.GetValue(data), ProxyPort.GetValue(data));
+                    _proxy.Proxy = new WebProxy((string)ProxyServer.GetValue(data), (int)ProxyPort.GetValue(data));
 
                     if (UseBasicAuthentication)
                     {
-                        _proxy.Proxy.Credentials = new NetworkCredential(Auth_UserName.GetValue(data), Auth_Password.GetValue(data));
+                        _proxy.Proxy.Credentials = new NetworkCredential((string)Auth_UserName.GetValue(data), (string)Auth_Password.GetValue(data));
                     }
                     if (IsDebugEnabled)
                     {

@@ -8,6 +8,7 @@ using LogicBase.Core;
 using LogicBase.Core.Data;
 using LogicBase.Core.Data.DataTypes;
 using LogicBase.Core.Data.TypeEditors;
+using LogicBase.Core.PropertySheets;
 using LogicBase.Core.Licensing.New.Attributes;
 using LogicBase.Core.Utilities;
 using LogicBase.Framework;

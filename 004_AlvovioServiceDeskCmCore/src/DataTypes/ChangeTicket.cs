@@ -6,12 +6,10 @@ using LogicBase.Core.StateMachines.Implementations;
 using LogicBase.Core.SystemEvents;
 using LogicBase.Framework;
 using Alvovio.ServiceDesk.Im.Core;
-using Alvovio.ServiceDesk.Im.Core.Handlers;
 using LogicBase.Core.Ensemble.WorkflowTasks;
 using LogicBase.Core.Ensemble;
 using LogicBase.Core.Ensemble.Context;
 using Alvovio.SymQ;
-using Alvovio.ServiceDesk.Im.Core.Managers;
 
 namespace Alvovio.ServiceDesk.Cm.Core.DataTypes
 {

@@ -1,3 +1,5 @@
+[assembly: Alvovio.ServiceDesk.Cm.Core.Properties.AssemblyDataHandlersAttribute]
+
 namespace Alvovio.ServiceDesk.Cm.Core.Properties
 {
 	using DataHandlersAttribute = LogicBase.Core.Data.DataHandlersAttribute;

@@ -5,7 +5,6 @@ using LogicBase.Core.Data.DataTypes;
 using LogicBase.Core.Data.Routing.XPath;
 using LogicBase.Framework;
 using System.ComponentModel;
-using Alvovio.ServiceDesk.Im.Core.Helpers;
 using System.Collections.Generic;
 using Alvovio.Workflow.Core;
 

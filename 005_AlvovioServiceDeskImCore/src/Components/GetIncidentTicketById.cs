@@ -5,7 +5,6 @@ using LogicBase.Core.Data.DataTypes;
 using LogicBase.Core.Data.Routing.XPath;
 using LogicBase.Framework;
 using System.ComponentModel;
-using Alvovio.ServiceDesk.Im.Core.Helpers;
 using Alvovio.Workflow.Core;
 
 namespace Alvovio.ServiceDesk.Im.Core.Components

@@ -9,7 +9,6 @@ using LogicBase.Core.PropertySheets;
 using LogicBase.Framework;
 using Alvovio.ServiceDesk.Im.Core.DataTypes;
 using Alvovio.ServiceDesk.Im.Core.Properties;
-using Alvovio.ServiceDesk.Im.Core.Helpers;
 using System;
 using Alvovio.Workflow.Core;
 

@@ -11,7 +11,6 @@ using LogicBase.Core.PropertySheets;
 using LogicBase.Framework;
 using Alvovio.ProcessManager.WebServiceProxies.RulesDataService;
 using Alvovio.ServiceDesk.Im.Core.Properties;
-using Alvovio.ServiceDesk.Im.Core.Helpers;
 using Alvovio.Workflow.Core;
 
 namespace Alvovio.ServiceDesk.Im.Core.Components

@@ -8,7 +8,6 @@ using LogicBase.Core.PropertySheets;
 using LogicBase.Framework;
 using Alvovio.ServiceDesk.Im.Core.DataTypes;
 using Alvovio.ServiceDesk.Im.Core.Properties;
-using Alvovio.ServiceDesk.Im.Core.Helpers;
 using Alvovio.Workflow.Core;
 
 namespace Alvovio.ServiceDesk.Im.Core.Components

@@ -7,6 +7,7 @@ using System.Net;
 using System.Web.Services.Protocols;
 using LogicBase.Core;
 using LogicBase.Core.Data;
+using LogicBase.Core.PropertySheets;
 using LogicBase.Core.Data.EditableException;
 using LogicBase.Core.SpecializedWebServices.WebServiceProxies.MessageIDMappingService;
 using LogicBase.Core.Validation;

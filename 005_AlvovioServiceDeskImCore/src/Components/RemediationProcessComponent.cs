@@ -10,7 +10,6 @@ using LogicBase.Core.Ensemble.UserMan;
 using LogicBase.Core.Licensing.New.Attributes;
 using LogicBase.Core.PropertySheets;
 using LogicBase.Framework;
-using Alvovio.ServiceDesk.Im.Core.Helpers;
 using Alvovio.Workflow.Core;
 using LogicBase.Core.Ensemble.WorkflowTasks;
 using LogicBase.Core.Ensemble.Profile;

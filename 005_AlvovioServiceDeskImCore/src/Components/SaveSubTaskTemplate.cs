@@ -1,5 +1,6 @@
 using LogicBase.Core;
 using LogicBase.Core.Data;
+using LogicBase.Core.Data.DataTypes;
 using LogicBase.Framework;
 using System.ComponentModel;
 using Alvovio.ServiceDesk.Im.Core.DataTypes;

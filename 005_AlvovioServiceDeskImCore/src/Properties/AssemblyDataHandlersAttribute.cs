@@ -1,5 +1,7 @@
 using LogicBase.Core.Data;
 
+[assembly: Alvovio.ServiceDesk.Im.Core.Properties.AssemblyDataHandlersAttribute]
+
 namespace Alvovio.ServiceDesk.Im.Core.Properties
 {
     /// <summary>

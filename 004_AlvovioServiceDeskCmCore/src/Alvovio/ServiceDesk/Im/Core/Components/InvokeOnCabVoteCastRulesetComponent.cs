@@ -6,7 +6,6 @@ using LogicBase.Core.PropertySheets;
 using LogicBase.Framework;
 using Alvovio.ServiceDesk.Cm.Core.ChangeManagementSimple;
 using Alvovio.ServiceDesk.Im.Core;
-using Alvovio.ServiceDesk.Im.Core.Exceptions;
 using LogicBase.Components.Default.Security;
 using LogicBase.Core.Utilities;
 using LogicBase.Core.Security;
