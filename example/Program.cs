@@ -1,6 +1,7 @@
 // The host's part: creates steps, sets their properties, saves and restores them as a saved
 // workflow would, runs them with one variable bag and prints the variables they wrote.
 using System;
+using System.Diagnostics;
 using System.Linq;
 using JalleVia.Components;
 using LogicBase.Core;
@@ -13,6 +14,7 @@ namespace Example
 	{
 		public static int Main()
 		{
+			Trace.Listeners.Add(new ConsoleTraceListener(true));
 			var data = new WorkflowData();
 			Run(new GetConnectionString { OutputVariableName = "connectionString" }, data);
 
