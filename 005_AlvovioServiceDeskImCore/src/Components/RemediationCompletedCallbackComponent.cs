@@ -124,19 +124,19 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         private VariableOrValueDataType closeCodeParameterName =
             new VariableOrValueDataType(typeof(string), (object)"close");
 
-        private VariableOrValueDataType closeCodeParameterValue;
+        private VariableOrValueDataType closeCodeParameterValue = new VariableOrValueDataType(typeof(string));
 
         private string errorMessage = "CallbackErrorMessage";
 
         private VariableOrValueDataType externalRefIDParameterName =
             new VariableOrValueDataType(typeof(string), (object)"refid");
 
-        private VariableOrValueDataType externalRefIDParameterValue;
+        private VariableOrValueDataType externalRefIDParameterValue = new VariableOrValueDataType(typeof(string));
 
         private VariableOrValueDataType incidentIDParameterName =
             new VariableOrValueDataType(typeof(string), (object)"incid");
 
-        private VariableOrValueDataType incidentIDParameterValue;
+        private VariableOrValueDataType incidentIDParameterValue = new VariableOrValueDataType(typeof(string));
 
         private VariableOrValueDataType methodNameToCallback =
             new VariableOrValueDataType(typeof(string), (object)"IncidentClosed");
@@ -145,7 +145,7 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
 
         private bool overrideParameterNames;
 
-        private VariableOrValueDataType urlOfCallbackService;
+        private VariableOrValueDataType urlOfCallbackService = new VariableOrValueDataType(typeof(string));
 
         #endregion
 
