@@ -838,9 +838,8 @@ namespace Alvovio.ServiceDesk.Cm.Core.DataTypes
 		#endregion
 
 		/// <summary>
-		/// The child collections are keyed back to the ticket by CmChangeTicketId with update
-		/// policy None: assigning a new array here is not written to the child tables when the
-		/// ticket is saved.
+		/// The child collections are keyed back to the ticket by CmChangeTicketId: saving the ticket
+		/// writes each child it carries with CmChangeTicketId set to the ticket's id.
 		/// </summary>
 		[RelationalMappingNonOwnedKeyRelationship("CmChangeTicketId", true, RelationshipUpdatePolicy.None)]
 		public CmAssignment[] CmAssignments

@@ -46,10 +46,9 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
 
         public override void DoRun(Hd6MigratedIncidentDataService migrationDataService, IData data)
         {
-            // The ticket id is resolved from the current data, then passed to the same service
-            // call that the session id lookup uses.
+            // The ticket id is resolved from the current data, then looked up by HD6 ticket id.
             string sessionId = TicketId.GetString(data);
-            data[Hd6IncidentVariable] = migrationDataService.GetHelpdesk6IncidentTicketBySessionId(sessionId);
+            data[Hd6IncidentVariable] = migrationDataService.GetHelpdesk6IncidentTicketByTicketId(sessionId);
         }
 
         /// <summary>
