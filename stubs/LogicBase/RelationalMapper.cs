@@ -1,5 +1,5 @@
 // Stand-in for the LogicBase workflow platform's relational mapper
-// (LogicBase.Core.Messaging.Implementations): mapped objects stored per exchange name in memory
+// (LogicBase.Core.Messaging.Implementations): mapped objects, and messages put there, stored per exchange name in memory
 // for the life of the host process, handed out as copies as a database would.
 using System;
 using System.Collections.Generic;
