@@ -97,7 +97,7 @@ namespace LogicBaseComponents.Tests
 		{
 			string t = Token();
 			Process(t + "-1", "Printer " + t, "jammed", "Open", "s-" + t);
-			Process("z-" + Guid.NewGuid().ToString("N").Substring(0, 12), "Scanner", "see " + t, "Closed", null);
+			Process("z" + Token(), "Scanner", "see " + t, "Closed", null);
 
 			Assert.Equal(new[] { t + "-1|Printer " + t + "|Open|0||s-" + t }, Found(Host.Run(Search(t, false))));
 			Assert.Equal(new[] { "Printer " + t, "Scanner" }, ((sdResult[])Host.Run(Search(t, true))["found"]).Select(r => r.Title));
@@ -110,7 +110,7 @@ namespace LogicBaseComponents.Tests
 			string t = Token();
 			Process(t + "-1", "Printer " + t, null, "Open", "s1-" + t);
 			Process(t + "-2", "Printer " + t, null, "Won't fix", "s2-" + t);
-			string d = "z-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+			string d = "z" + Token();
 			Process(d, "Scanner", "see " + t, "Open", "s3-" + t);
 			Task(t + "-a", "s1-" + t, false);
 			Task(t + "-b", "s1-" + t, false);
