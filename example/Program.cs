@@ -19,6 +19,7 @@ namespace Example
 			Run(new GetConnectionString { OutputVariableName = "connectionString" }, data);
 			RemoteJobs.Run(data);
 			DataJobs.Run(data);
+			SqlJobs.Run(data);
 
 			foreach (string name in data.Names.OrderBy(n => n))
 				Console.WriteLine("{0} = {1}", name, Describe(data[name]));
