@@ -137,6 +137,7 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
             // The task number joins the process ID, ".2." and a per-process counter, so process
             // "CM-7" gets "CM-7.2.1", then "CM-7.2.2", and so on.
             workflowTask.WFTaskNumber = workflowTask.WFTaskNumberPrefix + ".2." + GetNextSubtaskNumber(changePlan.ProcessId);
+            workflowTask.CanBeCompleted = true;
 
             // The response link carries the ticket's session ID and this task's ID, so the voting
             // form can find both the ticket and the task.
@@ -148,8 +149,6 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
             taskAssignment.TaskID = workflowTask.TaskID;
             taskAssignment.TaskAssignmentID = LogicBase.Framework.Utilities.GuidUtil.SequentialGuid().ToString();
             taskAssignment.AssignedDate = DateTime.Now;
-            // This flag is set after AddTask has already been called with the task.
-            workflowTask.CanBeCompleted = true;
 
             GetProxy<LogicBase.Core.Ensemble.WorkflowTasks.WorkflowTasks>(data).AddTaskAssigment(GetSessionID(data), taskAssignment);
 

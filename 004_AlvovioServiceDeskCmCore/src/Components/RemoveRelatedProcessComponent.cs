@@ -15,7 +15,7 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
 
 		[PropertyIndex(0)]
 		[DisplayName("Change Ticket")]
-		[VariableType(typeof(string))]
+		[VariableType(typeof(ChangeTicket))]
 		[Category("Input")]
 		public VariableOrValueDataType ChangeTicket
 		{
@@ -46,10 +46,10 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
 		public override void DoRun(Alvovio.ServiceDesk.Cm.Core.ChangeManagementDataService cmDataService, LogicBase.Core.Data.IData data)
 		{
 			var relationship = new ReportProcessRelationship();
-			// The parent id is the change ticket input read as a string, and the child is the
-			// related process's workflow tracking id; the delete matches on this pair, not on a
-			// relationship id.
-			relationship.ParentProcessID = ChangeTicket.GetString(data);
+			// The parent id is the change ticket's session id, as RelateProcessToChangeTicketComponent
+			// stored it, and the child is the related process's workflow tracking id; the delete
+			// matches on this pair, not on a relationship id.
+			relationship.ParentProcessID = ChangeTicket.GetValue<ChangeTicket>(data).SessionId;
 			relationship.ChildProcessID = RelationshipToRemove.GetValue<CmRelatedProcess>(data).WorkflowTrackingId;
 			var reportingStorageGateway = new ProcessReportingServiceFacade(GetProxy<ReportingStorageGatewayService>(data));
 			// The reporting link is deleted before the ticket data is changed; if the second call
