@@ -16,6 +16,7 @@ namespace Example
 			var data = new WorkflowData();
 			Run(new GetConnectionString { OutputVariableName = "connectionString" }, data);
 			DataJobs.Run(data);
+			ProcessManagerJobs.Run(data);
 
 			foreach (string name in data.Names.OrderBy(n => n))
 				Console.WriteLine("{0} = {1}", name, Describe(data[name]));
