@@ -20,6 +20,7 @@ namespace Example
 			RemoteJobs.Run(data);
 			DataJobs.Run(data);
 			SqlJobs.Run(data);
+			ProcessManagerJobs.Run(data);
 
 			foreach (string name in data.Names.OrderBy(n => n))
 				Console.WriteLine("{0} = {1}", name, Describe(data[name]));
