@@ -272,9 +272,7 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
 				ws.Timeout = time;
 
 
-				// The returned string is not written to data, so the variable declared by
-				// GetAddedData is not given a value by this run.
-				string result = ws.SubmitChangeTicketWithWorkflowTrackingID(workflowTrackingId,changeRequest);
+				data[Result] = ws.SubmitChangeTicketWithWorkflowTrackingID(workflowTrackingId,changeRequest);
 
 
 				if (IsDebugEnabled)
