@@ -50,8 +50,10 @@ namespace LogicBase.Core.Messaging
 			{
 				if (messageId != "symq_local_defaults") return null;
 				var configuration = new ExchangeConfiguration();
+				// Not those machine.config lists (IsPresent is false for all once Mono's System.Web has taken over the config system).
+				var machine = ConfigurationManager.OpenMachineConfiguration().ConnectionStrings;
 				configuration.Exchanges = ConfigurationManager.ConnectionStrings.Cast<ConnectionStringSettings>()
-					.Where(c => c.ElementInformation.IsPresent)
+					.Where(c => machine.ConnectionStrings[c.Name] == null)
 					.Select(c => (ExchangeConfigurationEntry)new RelationalMapperExchangeConfiguration { ExchangeName = c.Name, ConnectionString = c.ConnectionString })
 					.ToArray();
 				return new Message(messageId, configuration);

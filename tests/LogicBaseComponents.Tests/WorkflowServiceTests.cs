@@ -12,8 +12,6 @@ using LogicBase.Core.Data.DataTypes;
 using LogicBase.Core.Utilities;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace LogicBaseComponents.Tests
 {
 	/// <summary>
