@@ -15,6 +15,7 @@ namespace Example
 		{
 			var data = new WorkflowData();
 			Run(new GetConnectionString { OutputVariableName = "connectionString" }, data);
+			WorkflowServiceJobs.Run(data);
 
 			foreach (string name in data.Names.OrderBy(n => n))
 				Console.WriteLine("{0} = {1}", name, Describe(data[name]));
