@@ -9,7 +9,6 @@ using Alvovio.ServiceDesk.Im.Core.Components;
 using Alvovio.ServiceDesk.Im.Core.DataTypes;
 using LogicBase.Core.Data;
 using LogicBase.Core.Data.DataTypes;
-using LogicBase.Core.Utilities;
 using Xunit;
 
 namespace LogicBaseComponents.Tests
@@ -39,15 +38,14 @@ namespace LogicBaseComponents.Tests
 
 		private static VariableOrValueDataType Ticket(Type type) { return new VariableOrValueDataType(type) { VariableName = "ticket" }; }
 
-		/// <summary>The process the stand-in started under this tracking id.</summary>
-		private static XElement Process(string trackingId)
+		/// <summary>The processes the stand-in started, with the calls recorded against them.</summary>
+		private static XElement[] Processes()
 		{
 			using (var client = new WebClient())
-			{
-				XDocument state = XDocument.Parse(client.DownloadString(Server + "/state"));
-				return state.Descendants("process").Single(p => (string)p.Attribute("trackingId") == trackingId);
-			}
+				return XDocument.Parse(client.DownloadString(Server + "/state")).Descendants("process").ToArray();
 		}
+
+		private static XElement Process(string trackingId) { return Processes().Single(p => (string)p.Attribute("trackingId") == trackingId); }
 
 		private static string TicketField(XElement process, string name)
 		{
@@ -57,7 +55,7 @@ namespace LogicBaseComponents.Tests
 		[Fact]
 		public void SubmitChangeTicketStartsAProcessAndSetsTheTicketsProcessId()
 		{
-			var ticket = new ChangeTicket { RequestTitle = "Swap the core switch", ChangeType = SimpleChangeType.Emergency };
+			var ticket = new ChangeTicket { RequestTitle = "Swap the core switch" };
 			var data = Host.Run(new SubmitChangeTicketComponent
 			{
 				Url = Url(ChangePath),
@@ -171,12 +169,8 @@ namespace LogicBaseComponents.Tests
 			data["session"] = sessionId;
 			Host.Run(new InvokeOnTicketEditedRulesetComponent { Url = Url(IncidentPath), IncidentSessionId = new VariableOrValueDataType(typeof(string)) { VariableName = "session" } }, data);
 
-			using (var client = new WebClient())
-			{
-				XElement process = XDocument.Parse(client.DownloadString(Server + "/state")).Descendants("process")
-					.Single(p => p.Element("ticket").Descendants().Any(e => e.Name.LocalName == "SessionId" && e.Value == sessionId));
-				Assert.Equal("InvokeOnTicketEditedRuleset", (string)process.Element("call").Attribute("operation"));
-			}
+			XElement process = Processes().Single(p => p.Element("ticket").Descendants().Any(e => e.Name.LocalName == "SessionId" && e.Value == sessionId));
+			Assert.Equal("InvokeOnTicketEditedRuleset", (string)process.Element("call").Attribute("operation"));
 		}
 
 		private static SubmitHd6MigrationTicketComponent Hd6Step(Hd6MigratedIncident ticket, string path)
