@@ -21,6 +21,7 @@ namespace Example
 			DataJobs.Run(data);
 			SqlJobs.Run(data);
 			ProcessManagerJobs.Run(data);
+			WorkflowServiceJobs.Run(data);
 
 			foreach (string name in data.Names.OrderBy(n => n))
 				Console.WriteLine("{0} = {1}", name, Describe(data[name]));

@@ -37,10 +37,9 @@ namespace Example
 
 			Program.Run(new GetSMPServerAdress { ServerAddress = "smpServerAddress" }, data);
 
-			string port = Environment.GetEnvironmentVariable("WORKFLOWSTANDIN_PORT") ?? "18080";
 			Program.Run(new RemediationCompletedCallbackComponent
 			{
-				UrlOfCallbackService = new VariableOrValueDataType(typeof(string), (object)("http://127.0.0.1:" + port + "/RemediationCallback/Callback.asmx")),
+				UrlOfCallbackService = new VariableOrValueDataType(typeof(string), (object)(ConfigurationManager.AppSettings["WorkflowServerUrl"] + "/RemediationCallback/Callback.asmx")),
 				IncidentIDParameterValue = new VariableOrValueDataType(typeof(string), (object)"IM-1001"),
 				CloseCodeParameterValue = new VariableOrValueDataType(typeof(string), (object)"Resolved"),
 				ExternalRefIdParameterValue = new VariableOrValueDataType(typeof(string), (object)"EXT-7"),

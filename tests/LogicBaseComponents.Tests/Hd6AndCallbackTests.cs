@@ -12,7 +12,7 @@ namespace LogicBaseComponents.Tests
 {
 	public class Hd6AndCallbackTests
 	{
-		private static readonly string WorkflowServer = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("WORKFLOWSTANDIN_PORT") ?? "18080");
+		private static readonly string WorkflowServer = ConfigurationManager.AppSettings["WorkflowServerUrl"];
 
 		private static VariableOrValueDataType Value(string value) { return new VariableOrValueDataType(typeof(string), (object)value); }
 
