@@ -4,10 +4,8 @@
 // do the server's work in process, against one shared ProcessManagerServer state.
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Xml;
@@ -18,21 +16,6 @@ using LogicBase.Core.Ensemble.WorkflowTasks;
 
 namespace LogicBase.Core.Ensemble
 {
-	/// <summary>The base of the service stand-ins.</summary>
-	public abstract class ProcessManagerProxy : SoapHttpClientProtocol
-	{
-		private static readonly FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-		private static readonly object hostConfigSystem;
-
-		static ProcessManagerProxy() { hostConfigSystem = configSystem == null ? null : configSystem.GetValue(null); }
-
-		/// <summary>
-		/// Mono's SoapHttpClientProtocol makes the web configuration system the process's, after
-		/// which ConfigurationManager no longer reads the host's config file; this puts the host's back.
-		/// </summary>
-		protected ProcessManagerProxy() { if (configSystem != null) configSystem.SetValue(null, hostConfigSystem); }
-	}
-
 	/// <summary>
 	/// The Process Manager server the service stand-ins share: users, groups, time zones and rule
 	/// mappings from the embedded ProcessManager.xml, and the tasks and reports the services keep.
@@ -172,7 +155,7 @@ namespace LogicBase.Core.Ensemble.WorkflowTasks
 	}
 
 	[WebServiceBinding(Name = "WorkflowTasksSoap", Namespace = "http://transparentlogic.com/ensemble")]
-	public class WorkflowTasks : ProcessManagerProxy
+	public class WorkflowTasks : SoapHttpClientProtocol
 	{
 		public void AddTask(string sessionId, Task task, string responseUrl, string responseLinkText,
 			object arg5, object arg6, object arg7, object arg8, object arg9)
@@ -220,7 +203,7 @@ namespace LogicBase.Core.Ensemble.WorkflowTasks
 namespace LogicBase.Core.Ensemble.UserMan
 {
 	[WebServiceBinding(Name = "UsermanSoap", Namespace = "http://transparentlogic.com/ensemble")]
-	public class Userman : ProcessManagerProxy
+	public class Userman : SoapHttpClientProtocol
 	{
 		/// <summary>A new session id for the user with this email and password; a fault otherwise.</summary>
 		public string LoginUser(string email, string password)
@@ -254,7 +237,7 @@ namespace LogicBase.Core.Ensemble.UserMan
 namespace LogicBase.Core.Ensemble.Profile
 {
 	[WebServiceBinding(Name = "ProfileServiceSoap", Namespace = "http://transparentlogic.com/ensemble")]
-	public class ProfileService : ProcessManagerProxy { }
+	public class ProfileService : SoapHttpClientProtocol { }
 }
 
 namespace LogicBase.Core.Ensemble.ReportingStorageGateway
@@ -302,7 +285,7 @@ namespace LogicBase.Core.Ensemble.ReportingStorageGateway
 	}
 
 	[WebServiceBinding(Name = "ReportingStorageGatewayServiceSoap", Namespace = "http://transparentlogic.com/ensemble")]
-	public class ReportingStorageGatewayService : ProcessManagerProxy
+	public class ReportingStorageGatewayService : SoapHttpClientProtocol
 	{
 		private const string Namespace = "http://transparentlogic.com/ensemble";
 
@@ -374,7 +357,7 @@ namespace Alvovio.ProcessManager.WebServiceProxies.RulesDataService
 	}
 
 	[WebServiceBinding(Name = "RulesDataServiceSoap", Namespace = "http://transparentlogic.com/ensemble")]
-	public class RulesDataService : LogicBase.Core.Ensemble.ProcessManagerProxy
+	public class RulesDataService : SoapHttpClientProtocol
 	{
 		public RuleActionMappingValues[] GetRuleActionMappingValues(string sessionId, string mappingId)
 		{
