@@ -56,7 +56,7 @@ namespace Example
 
 			data["pmIncident"] = new IncidentTicket { SessionId = "pm-incident-1", ProcessId = "IM-7", IncidentName = "Switch drops packets" };
 			data["pmSubtask"] = new SubTaskAssignment { TaskTitle = "Check the cabling", Assignee = "chen", AssigneeType = PermissionType.Person, Priority = TaskPriority.Normal };
-			data["pmSubtask2"] = new SubTaskAssignment { TaskTitle = "Call the vendor", Assignee = "admin", AssigneeType = PermissionType.Person, Priority = TaskPriority.Low };
+			data["pmSubtask2"] = new SubTaskAssignment { TaskTitle = "Call the vendor", Assignee = "admin", AssigneeType = PermissionType.Person, Priority = TaskPriority.Normal };
 			Program.Run(Connected(new CreateSubTaskAssignmentComponent { IncidentTicket = Var<IncidentTicket>("pmIncident"), Assignment = Var<SubTaskAssignment>("pmSubtask") }), data);
 			Program.Run(Connected(new CompleteSubTaskAssignmentComponent { IncidentTicket = Var<IncidentTicket>("pmIncident"), Assignment = Var<SubTaskAssignment>("pmSubtask") }), data);
 			Program.Run(Connected(new CreateSubTaskAssignmentComponent { IncidentTicket = Var<IncidentTicket>("pmIncident"), Assignment = Var<SubTaskAssignment>("pmSubtask2"), TaskSequencePrefix = 2 }), data);

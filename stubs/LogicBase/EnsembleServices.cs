@@ -109,7 +109,7 @@ namespace LogicBase.Core.Ensemble
 
 namespace LogicBase.Core.Ensemble.WorkflowTasks
 {
-	public enum TaskPriority { Low, Normal, High, SHIGH }
+	public enum TaskPriority { Normal, SHIGH }
 
 	public enum PermissionType
 	{
@@ -117,7 +117,6 @@ namespace LogicBase.Core.Ensemble.WorkflowTasks
 		User = 0,
 		Person = 0,
 		Member = 1,
-		Group = 1,
 	}
 
 	[Serializable]
