@@ -115,8 +115,8 @@ namespace LogicBase.Core.Ensemble.WorkflowTasks
 	{
 		USER = 0,
 		User = 0,
-		Person = 0,
 		Member = 1,
+		Person = 2,
 	}
 
 	[Serializable]
