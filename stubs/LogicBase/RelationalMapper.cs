@@ -428,7 +428,32 @@ namespace LogicBase.Core.Messaging.Implementations
 		public List<JoinDefinition> JoinList { get; private set; }
 		public AndWhereSet WhereConditions { get; private set; }
 
-		public string GetSql() { throw new NotImplementedException(); }
+		/// <summary>The statement as SQL text, for messages.</summary>
+		public string GetSql()
+		{
+			string sql = "SELECT " + string.Join(", ", MainTable.Fields.Select(f => MainTable.Alias + "." + f.Column + " AS " + f.Alias))
+				+ " FROM " + MainTable.Table + " " + MainTable.Alias;
+			foreach (var join in JoinList)
+				sql += " INNER JOIN " + join.Table.Table + " " + join.Table.Alias + " ON " + Sql(join.On);
+			return WhereConditions.WhereConditions.Count == 0 ? sql : sql + " WHERE " + Sql(WhereConditions);
+		}
+
+		private static string Sql(WhereCondition condition)
+		{
+			var field = condition as FieldWhereCondition;
+			if (field != null)
+				return field.Field + Operator(field.QueryType) + (field.Value == null ? "NULL" : "'" + Convert.ToString(field.Value, CultureInfo.InvariantCulture).Replace("'", "''") + "'");
+			var fields = condition as FieldToFieldWhereCondition;
+			if (fields != null) return fields.Field + Operator(fields.QueryType) + fields.OtherField;
+			var and = condition as AndWhereSet;
+			var parts = and != null ? and.WhereConditions : ((OrWhereSet)condition).WhereConditions;
+			return "(" + string.Join(and != null ? " AND " : " OR ", parts.Select(Sql)) + ")";
+		}
+
+		private static string Operator(MessageQueryAttributeQueryType type)
+		{
+			return type == MessageQueryAttributeQueryType.EQUALS ? " = " : type == MessageQueryAttributeQueryType.Like ? " LIKE " : " <> ";
+		}
 
 		public enum JoinType { Inner }
 
