@@ -93,11 +93,7 @@ namespace WorkflowServer
         public const string CallbackNamespace = "http://tempuri.org/";
 
         // Parameter element names, in the order the proxies declare them.
-        private static readonly string[] SubmitChangeParameters = { "ticket" };
-        private static readonly string[] SubmitChangeWithIdParameters = { "workflowTrackingID", "ticket" };
         private static readonly string[] CabVoteParameters = { "vote" };
-        private static readonly string[] SubmitIncidentParameters = { "incident" };
-        private static readonly string[] SubmitIncidentWithIdParameters = { "workflowTrackingID", "incident" };
         private static readonly string[] TicketEditedParameters = { "sessionId" };
         private static readonly string[] Hd6Parameters =
             { "MigratedTicket", "NSAddress", "NSUseHTTPS", "NSUserName", "NSPassword", "NSDomain", "CloseCodes" };
@@ -120,19 +116,6 @@ namespace WorkflowServer
             const string ns = ChangeNamespace;
             var ops = new Dictionary<string, Func<SoapRequest, XNode[]>>(StringComparer.Ordinal)
             {
-                ["SubmitChangeTicketAndReturnPID"] = r =>
-                {
-                    XElement? ticket = r.Parameter(SubmitChangeParameters, 0);
-                    WorkflowProcess p = store.Start(name, "change", "CM", null, r.OperationName, SoapRequest.IsNil(ticket) ? null : ticket);
-                    return new XNode[] { SoapWriter.TrackingResult(ns, r.OperationName, p.TrackingId, p.ProcessId) };
-                },
-                ["SubmitChangeTicketWithWorkflowTrackingID"] = r =>
-                {
-                    string? trackingId = SoapRequest.Text(r.Parameter(SubmitChangeWithIdParameters, 0));
-                    XElement? ticket = r.Parameter(SubmitChangeWithIdParameters, 1);
-                    WorkflowProcess p = store.Start(name, "change", "CM", trackingId, r.OperationName, SoapRequest.IsNil(ticket) ? null : ticket);
-                    return new XNode[] { SoapWriter.StringResult(ns, r.OperationName, p.TrackingId) };
-                },
                 ["InvokeOnCabVoteCastRuleset"] = r =>
                 {
                     XElement? vote = r.Parameter(CabVoteParameters, 0);
@@ -145,6 +128,7 @@ namespace WorkflowServer
                     return Array.Empty<XNode>();
                 },
             };
+            AddSubmitOperations(ops, store, name, ns, "SubmitChangeTicket", "ticket", "change", "CM");
             return new ServiceInfo(name, "SD.ChangeManagementSimple", "/SD.ChangeManagementSimple/ChangeManagement.asmx", ns, false, ops);
         }
 
@@ -154,19 +138,6 @@ namespace WorkflowServer
             const string ns = IncidentNamespace;
             var ops = new Dictionary<string, Func<SoapRequest, XNode[]>>(StringComparer.Ordinal)
             {
-                ["SubmitIncidentAndReturnPID"] = r =>
-                {
-                    XElement? ticket = r.Parameter(SubmitIncidentParameters, 0);
-                    WorkflowProcess p = store.Start(name, "incident", "IM", null, r.OperationName, SoapRequest.IsNil(ticket) ? null : ticket);
-                    return new XNode[] { SoapWriter.TrackingResult(ns, r.OperationName, p.TrackingId, p.ProcessId) };
-                },
-                ["SubmitIncidentWithWorkflowTrackingID"] = r =>
-                {
-                    string? trackingId = SoapRequest.Text(r.Parameter(SubmitIncidentWithIdParameters, 0));
-                    XElement? ticket = r.Parameter(SubmitIncidentWithIdParameters, 1);
-                    WorkflowProcess p = store.Start(name, "incident", "IM", trackingId, r.OperationName, SoapRequest.IsNil(ticket) ? null : ticket);
-                    return new XNode[] { SoapWriter.StringResult(ns, r.OperationName, p.TrackingId) };
-                },
                 ["InvokeOnTicketEditedRuleset"] = r =>
                 {
                     string? sessionId = SoapRequest.Text(r.Parameter(TicketEditedParameters, 0));
@@ -176,9 +147,33 @@ namespace WorkflowServer
                     return Array.Empty<XNode>();
                 },
             };
+            AddSubmitOperations(ops, store, name, ns, "SubmitIncident", "incident", "incident", "IM");
             return new ServiceInfo(name, "SD.IncidentManagementSimple", "/SD.IncidentManagementSimple/IncidentManagement.asmx", ns, false, ops);
         }
 
+        /// <summary>
+        /// {submit}AndReturnPID starts a process with a new tracking id and answers it with the
+        /// process id; {submit}WithWorkflowTrackingID starts one under the given tracking id and answers that.
+        /// </summary>
+        private static void AddSubmitOperations(Dictionary<string, Func<SoapRequest, XNode[]>> ops, WorkflowStore store,
+            string name, string ns, string submit, string ticketParameter, string kind, string prefix)
+        {
+            string[] parameters = { ticketParameter };
+            string[] withIdParameters = { "workflowTrackingID", ticketParameter };
+            ops[submit + "AndReturnPID"] = r =>
+            {
+                XElement? ticket = r.Parameter(parameters, 0);
+                WorkflowProcess p = store.Start(name, kind, prefix, null, r.OperationName, SoapRequest.IsNil(ticket) ? null : ticket);
+                return new XNode[] { SoapWriter.TrackingResult(ns, r.OperationName, p.TrackingId, p.ProcessId) };
+            };
+            ops[submit + "WithWorkflowTrackingID"] = r =>
+            {
+                string? trackingId = SoapRequest.Text(r.Parameter(withIdParameters, 0));
+                XElement? ticket = r.Parameter(withIdParameters, 1);
+                WorkflowProcess p = store.Start(name, kind, prefix, trackingId, r.OperationName, SoapRequest.IsNil(ticket) ? null : ticket);
+                return new XNode[] { SoapWriter.StringResult(ns, r.OperationName, p.TrackingId) };
+            };
+        }
 
         private static ServiceInfo Hd6Migration(WorkflowStore store)
         {
