@@ -2,7 +2,6 @@
 // attributes the project's components use, so they build and run outside the workflow server.
 using System;
 using System.Diagnostics;
-using System.Linq;
 using System.Reflection;
 using LogicBase.Core.Data;
 using LogicBase.Core.Data.DataTypes;
@@ -43,12 +42,8 @@ namespace LogicBase.Core
 			}
 			try { reasons.AddRange(RunValidation()); }
 			catch (Exception ex) { reasons.Add(new InvalidReason(this, ex.Message)); }
-			InvalidReasons = reasons.GetInvalidReasons();
-			return InvalidReasons.Length == 0;
+			return reasons.GetInvalidReasons().Length == 0;
 		}
-
-		/// <summary>The reasons found by the last IsValid call.</summary>
-		public InvalidReason[] InvalidReasons { get; private set; }
 
 		public bool IsDebugEnabled { get { return true; } }
 		public bool IsErrorEnabled { get { return true; } }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Globalization;
-using System.Linq;
 
 namespace LogicBase.Core.Data
 {
@@ -79,15 +78,6 @@ namespace LogicBase.Core.Data
 	public abstract class DataHandlersAttribute : Attribute
 	{
 		public abstract IDataHandler[] DataHandlers { get; }
-
-		/// <summary>The handler that a loaded assembly registers for the type, or null.</summary>
-		public static IDataHandler FindHandler(Type type)
-		{
-			return AppDomain.CurrentDomain.GetAssemblies()
-				.SelectMany(a => a.GetCustomAttributes(typeof(DataHandlersAttribute), false).Cast<DataHandlersAttribute>())
-				.SelectMany(a => a.DataHandlers)
-				.FirstOrDefault(h => h.DataType == type);
-		}
 
 		public class MultipleValueDataHandler : IDataHandler, IMultipleValueDataHandler
 		{
