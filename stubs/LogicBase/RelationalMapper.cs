@@ -236,7 +236,7 @@ namespace LogicBase.Core.Messaging.Implementations
 			var added = new List<object[]>();
 			foreach (var row in rows)
 			{
-				if (distinct && added.Any(a => a.Select((v, i) => Compare(v, row[i], MessageQueryAttributeQueryType.EQUALS)).All(e => e))) continue;
+				if (distinct && added.Any(a => a.Select((v, i) => NullSafeSame(v, row[i])).All(e => e))) continue;
 				added.Add(row);
 				table.Rows.Add(row.Select(v => v ?? DBNull.Value).ToArray());
 			}
@@ -258,8 +258,8 @@ namespace LogicBase.Core.Messaging.Implementations
 		}
 
 		/// <summary>
-		/// Equals: null matches only null. NotEqual: SQL's rule, a null on either side never matches.
-		/// NOT_EQUALS_NULL_SAFE: not Equals. CONTAINS/Like: case-insensitive substring.
+		/// Equals and NotEqual: SQL's rule, a null on either side never matches.
+		/// NOT_EQUALS_NULL_SAFE: not the same, a null being the same as a null only. CONTAINS/Like: case-insensitive substring.
 		/// </summary>
 		private static bool Compare(object columnValue, object value, MessageQueryAttributeQueryType queryType)
 		{
@@ -268,12 +268,17 @@ namespace LogicBase.Core.Messaging.Implementations
 				case MessageQueryAttributeQueryType.NotEqual:
 					return columnValue != null && value != null && !Same(columnValue, value);
 				case MessageQueryAttributeQueryType.NOT_EQUALS_NULL_SAFE:
-					return !Compare(columnValue, value, MessageQueryAttributeQueryType.EQUALS);
+					return !NullSafeSame(columnValue, value);
 				case MessageQueryAttributeQueryType.CONTAINS:
 					return columnValue != null && value != null && Text(columnValue).IndexOf(Text(value), StringComparison.OrdinalIgnoreCase) >= 0;
 				default:
-					return columnValue == null || value == null ? columnValue == null && value == null : Same(columnValue, value);
+					return columnValue != null && value != null && Same(columnValue, value);
 			}
+		}
+
+		private static bool NullSafeSame(object a, object b)
+		{
+			return a == null || b == null ? a == null && b == null : Same(a, b);
 		}
 
 		/// <summary>Equal values, or the same text ignoring case as the database's default collation compares them.</summary>

@@ -79,7 +79,7 @@ namespace LogicBaseComponents.Tests
 		}
 
 		[Fact]
-		public void NotEqualLeavesOutANullColumnWhereTheNullSafeFormKeepsItAndEqualsNullMatchesNull()
+		public void NotEqualLeavesOutANullColumnWhereTheNullSafeFormKeepsItAndEqualsNullMatchesNothing()
 		{
 			var session = Orm.Unique("s");
 			Orm.Exchange.SaveObject(new IncidentTicket { SessionId = session, TicketStatus = null });
@@ -87,7 +87,8 @@ namespace LogicBaseComponents.Tests
 
 			Assert.Empty(Orm.Where<IncidentTicket>(ofSession, new FieldWhereCondition("TicketStatus", MessageQueryAttributeQueryType.NotEqual, "Closed")));
 			Assert.Single(Orm.Where<IncidentTicket>(ofSession, new FieldWhereCondition("TicketStatus", MessageQueryAttributeQueryType.NOT_EQUALS_NULL_SAFE, "Closed")));
-			Assert.Single(Orm.Where<IncidentTicket>(ofSession, new FieldWhereCondition("TicketStatus", MessageQueryAttributeQueryType.EQUALS, null)));
+			Assert.Empty(Orm.Where<IncidentTicket>(ofSession, new FieldWhereCondition("TicketStatus", MessageQueryAttributeQueryType.EQUALS, null)));
+			Assert.Empty(Orm.Where<IncidentTicket>(ofSession, new FieldWhereCondition("TicketStatus", MessageQueryAttributeQueryType.NOT_EQUALS_NULL_SAFE, null)));
 		}
 
 		[Fact]

@@ -110,6 +110,16 @@ namespace LogicBaseComponents.Tests
 		}
 
 		[Fact]
+		public void SavingANewSubtaskTemplateLeavesAStoredTicketsSubtasksAlone()
+		{
+			var ticket = SavedTicket(new IncidentTicket { SubtaskAssignments = new[] { new SubTaskAssignment { TaskId = Orm.Unique("open") }, new SubTaskAssignment { TaskId = Orm.Unique("closed"), TaskIsClosed = true } } });
+			SavedSubtaskTemplate(new SubTaskTemplate { TemplateName = "new", SubTaskAssignments = new[] { new SubTaskAssignment { TaskTitle = "a" } } });
+
+			foreach (var assignment in ticket.SubtaskAssignments)
+				Assert.NotNull(Host.Run(new GetSubTaskAssignmentByTaskId { TaskId = Orm.Text(assignment.TaskId) })["SubtaskAssignmentObject"]);
+		}
+
+		[Fact]
 		public void DeleteSubtaskTemplateRemovesIt()
 		{
 			var template = SavedSubtaskTemplate(new SubTaskTemplate { TemplateName = "gone" });

@@ -46,7 +46,7 @@ namespace CleanProcess.SqlQuery {
 	/// <summary>
 	/// Deletes the messages of a session and of its tasks from a sql database
 	/// </summary>
-	[VirtuosoComponentDescription( "Adds rows to a table in a sql database", "SQL Exec : Clean Process" )]
+	[VirtuosoComponentDescription( "Deletes the messages of a session and of its tasks from a sql database", "SQL Exec : Clean Process" )]
 	[DatabaseDriverDeployment("LogicBase.Core.Generators.SQL.DriverInfos.SQLDriverInfo")]
 	[PropertyPageJoin("Params Usage", new string[] {"input params", "output params"})]
 	public class CleanProcess : AbstractSinglePathProcessComponent, ISinglePathDataAdded{
