@@ -2,7 +2,7 @@
 // the components can be run and tested here. A small interpreter of T-SQL batches: it splits
 // statements, runs IF/ELSE, BEGIN/END, DECLARE, SET, EXEC sp_executesql itself, and hands every
 // other statement, rewritten for SQLite, to Microsoft.Data.Sqlite. It knows only as much T-SQL
-// as the component batches and plain INSERT/SELECT/UPDATE/DELETE/CREATE TABLE need.
+// as the component batches and plain INSERT/SELECT/DELETE/CREATE TABLE need.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,7 +20,6 @@ namespace SqlServerStandIn
         public string Text;   // Str: the literal with its quotes, without the N prefix
         public string Upper => Text.ToUpperInvariant();
         public bool Is(string s) => (K == TK.Word || K == TK.Punct || K == TK.Op) && string.Equals(Text, s, StringComparison.OrdinalIgnoreCase);
-        public override string ToString() => Text;
     }
 
     static class Lexer
@@ -33,13 +32,6 @@ namespace SqlServerStandIn
             {
                 char c = s[i];
                 if (char.IsWhiteSpace(c)) { i++; continue; }
-                if (c == '-' && i + 1 < n && s[i + 1] == '-') { while (i < n && s[i] != '\n') i++; continue; }
-                if (c == '/' && i + 1 < n && s[i + 1] == '*')
-                {
-                    int e = s.IndexOf("*/", i + 2, StringComparison.Ordinal);
-                    i = e < 0 ? n : e + 2;
-                    continue;
-                }
                 if ((c == 'N' || c == 'n') && i + 1 < n && s[i + 1] == '\'') { i++; c = '\''; }
                 if (c == '\'')
                 {
@@ -58,18 +50,13 @@ namespace SqlServerStandIn
                     r.Add(new Tok { K = TK.Str, Text = s.Substring(st, i - st) });
                     continue;
                 }
-                if (c == '[' || c == '"')
+                if (c == '[')
                 {
-                    char close = c == '[' ? ']' : '"';
                     var sb = new StringBuilder();
                     i++;
                     while (i < n)
                     {
-                        if (s[i] == close)
-                        {
-                            if (i + 1 < n && s[i + 1] == close) { sb.Append(close); i += 2; continue; }
-                            break;
-                        }
+                        if (s[i] == ']') break;
                         sb.Append(s[i++]);
                     }
                     i++;
@@ -79,30 +66,19 @@ namespace SqlServerStandIn
                 if (c == '@' || c == '#' || char.IsLetter(c) || c == '_')
                 {
                     int st = i++;
-                    if (c == '@' && i < n && s[i] == '@') i++;
-                    if (c == '#' && i < n && s[i] == '#') i++;
-                    while (i < n && (char.IsLetterOrDigit(s[i]) || s[i] == '_' || s[i] == '$' || s[i] == '#' || s[i] == '@')) i++;
+                    while (i < n && (char.IsLetterOrDigit(s[i]) || s[i] == '_')) i++;
                     r.Add(new Tok { K = c == '@' ? TK.Var : TK.Word, Text = s.Substring(st, i - st) });
                     continue;
                 }
-                if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(s[i + 1])))
+                if (char.IsDigit(c))
                 {
                     int st = i;
-                    while (i < n && (char.IsLetterOrDigit(s[i]) || s[i] == '.' ||
-                           ((s[i] == '+' || s[i] == '-') && (s[i - 1] == 'e' || s[i - 1] == 'E') && !s.Substring(st, i - st).StartsWith("0x", StringComparison.OrdinalIgnoreCase)))) i++;
+                    while (i < n && (char.IsLetterOrDigit(s[i]) || s[i] == '.')) i++;
                     string num = s.Substring(st, i - st);
-                    if (num.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
-                        r.Add(new Tok { K = TK.Num, Text = "X'" + num.Substring(2) + "'" });
-                    else
-                        r.Add(new Tok { K = TK.Num, Text = num });
+                    r.Add(new Tok { K = TK.Num, Text = num });
                     continue;
                 }
                 if ("(),;.".IndexOf(c) >= 0) { r.Add(new Tok { K = TK.Punct, Text = c.ToString() }); i++; continue; }
-                string two = i + 1 < n ? s.Substring(i, 2) : "";
-                if (two == "<>" || two == "!=" || two == "<=" || two == ">=" || two == "||" || two == "+=" || two == "-=" || two == "!<" || two == "!>")
-                {
-                    r.Add(new Tok { K = TK.Op, Text = two }); i += 2; continue;
-                }
                 r.Add(new Tok { K = TK.Op, Text = c.ToString() });
                 i++;
             }
@@ -118,21 +94,17 @@ namespace SqlServerStandIn
     sealed class SqlStmt : Stmt { public List<Tok> Toks; }
     sealed class IfStmt : Stmt { public List<Tok> Cond; public Stmt Then, Else; }
     sealed class BlockStmt : Stmt { public List<Stmt> Body = new List<Stmt>(); }
-    sealed class DeclareStmt : Stmt { public List<(string Name, string Type, List<Tok> Init)> Vars = new List<(string, string, List<Tok>)>(); }
+    sealed class DeclareStmt : Stmt { public List<(string Name, string Type)> Vars = new List<(string, string)>(); }
     sealed class SetVarStmt : Stmt { public string Name; public string Op; public List<Tok> Expr; }
     sealed class SetOptionStmt : Stmt { public List<Tok> Toks; }
-    sealed class ExecStmt : Stmt { public string Proc; public List<List<Tok>> Args; public List<Tok> Dynamic; }
-    sealed class TranStmt : Stmt { public string Kind; }
+    sealed class ExecStmt : Stmt { public string Proc; public List<List<Tok>> Args; }
 
     sealed class Parser
     {
         static readonly HashSet<string> StmtStart = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "IF", "ELSE", "END", "BEGIN", "DECLARE", "SET", "EXEC", "EXECUTE", "SELECT", "INSERT", "UPDATE",
-            "DELETE", "CREATE", "DROP", "ALTER", "TRUNCATE", "PRINT", "RETURN", "COMMIT", "ROLLBACK", "GO",
-            "MERGE", "WHILE", "RAISERROR", "USE",
+            "IF", "ELSE", "END", "BEGIN", "DECLARE", "SET", "EXEC", "SELECT", "INSERT", "DELETE", "CREATE",
         };
-        static readonly HashSet<string> SetOps = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "UNION", "ALL", "EXCEPT", "INTERSECT", "AS" };
 
         readonly List<Tok> _t;
         int _p;
@@ -170,7 +142,7 @@ namespace SqlServerStandIn
                     case "IF":
                         {
                             _p++;
-                            var cond = Collect("IF", false);
+                            var cond = Collect("IF");
                             var then = ParseRequired();
                             while (_p < _t.Count && _t[_p].Is(";")) _p++;
                             Stmt els = null;
@@ -179,12 +151,6 @@ namespace SqlServerStandIn
                         }
                     case "BEGIN":
                         {
-                            if (IsWord(_p + 1, "TRAN") || IsWord(_p + 1, "TRANSACTION"))
-                            {
-                                _p += 2;
-                                SkipTranName();
-                                return new TranStmt { Kind = "BEGIN" };
-                            }
                             _p++;
                             var b = new BlockStmt();
                             while (!IsWord(_p, "END"))
@@ -200,29 +166,21 @@ namespace SqlServerStandIn
                         {
                             _p++;
                             var d = new DeclareStmt();
-                            while (true)
+                            if (_p >= _t.Count || _t[_p].K != TK.Var) throw Syntax(_p < _t.Count ? _t[_p] : null);
+                            string name = _t[_p++].Text;
+                            var type = new StringBuilder();
+                            int depth = 0;
+                            while (_p < _t.Count)
                             {
-                                if (_p >= _t.Count || _t[_p].K != TK.Var) throw Syntax(_p < _t.Count ? _t[_p] : null);
-                                string name = _t[_p++].Text;
-                                if (IsWord(_p, "AS")) _p++;
-                                var type = new StringBuilder();
-                                int depth = 0;
-                                while (_p < _t.Count)
-                                {
-                                    var k = _t[_p];
-                                    if (depth == 0 && (k.Is(",") || k.Is("=") || k.Is(";") || (k.K == TK.Word && StmtStart.Contains(k.Text)))) break;
-                                    if (k.Is("(")) depth++;
-                                    if (k.Is(")")) depth--;
-                                    type.Append(k.Text);
-                                    _p++;
-                                }
-                                List<Tok> init = null;
-                                if (_p < _t.Count && _t[_p].Is("=")) { _p++; init = Collect("DECLARE", true); }
-                                d.Vars.Add((name, type.ToString(), init));
-                                if (_p < _t.Count && _t[_p].Is(",")) { _p++; continue; }
-                                if (_p < _t.Count && _t[_p].Is(";")) _p++;
-                                break;
+                                var k = _t[_p];
+                                if (depth == 0 && (k.Is(";") || (k.K == TK.Word && StmtStart.Contains(k.Text)))) break;
+                                if (k.Is("(")) depth++;
+                                if (k.Is(")")) depth--;
+                                type.Append(k.Text);
+                                _p++;
                             }
+                            d.Vars.Add((name, type.ToString()));
+                            if (_p < _t.Count && _t[_p].Is(";")) _p++;
                             return d;
                         }
                     case "SET":
@@ -233,55 +191,19 @@ namespace SqlServerStandIn
                                 _p += 2;
                                 if (_p >= _t.Count || _t[_p].K != TK.Op) throw Syntax(_p < _t.Count ? _t[_p] : null);
                                 string op = _t[_p++].Text;
-                                return new SetVarStmt { Name = name, Op = op, Expr = Collect("SET", false) };
+                                return new SetVarStmt { Name = name, Op = op, Expr = Collect("SET") };
                             }
                             _p++;
-                            return new SetOptionStmt { Toks = Collect("SETOPT", false) };
+                            return new SetOptionStmt { Toks = Collect("SETOPT") };
                         }
                     case "EXEC":
-                    case "EXECUTE":
                         {
                             _p++;
-                            if (_p < _t.Count && _t[_p].Is("("))
-                            {
-                                _p++;
-                                var inner = new List<Tok>();
-                                int depth = 1;
-                                while (_p < _t.Count)
-                                {
-                                    var k = _t[_p++];
-                                    if (k.Is("(")) depth++;
-                                    if (k.Is(")") && --depth == 0) break;
-                                    inner.Add(k);
-                                }
-                                if (_p < _t.Count && _t[_p].Is(";")) _p++;
-                                return new ExecStmt { Dynamic = inner };
-                            }
                             string proc = null;
-                            while (_p < _t.Count && (_t[_p].K == TK.Word || _t[_p].K == TK.Ident || _t[_p].Is(".")))
-                            {
-                                if (!_t[_p].Is(".")) proc = _t[_p].Text;
-                                _p++;
-                                if (_p < _t.Count && !_t[_p].Is(".") && !_t[_p - 1].Is(".")) break;
-                            }
-                            var args = Collect("EXEC", false);
+                            if (_p < _t.Count && _t[_p].K == TK.Word) proc = _t[_p++].Text;
+                            var args = Collect("EXEC");
                             return new ExecStmt { Proc = proc, Args = SplitCommas(args) };
                         }
-                    case "COMMIT":
-                    case "ROLLBACK":
-                        {
-                            _p++;
-                            if (IsWord(_p, "TRAN") || IsWord(_p, "TRANSACTION") || IsWord(_p, "WORK")) _p++;
-                            SkipTranName();
-                            return new TranStmt { Kind = tok.Upper };
-                        }
-                    case "GO":
-                        _p++;
-                        return null;
-                    case "PRINT":
-                        _p++;
-                        Collect("PRINT", false);
-                        return null;
                     case "ELSE":
                     case "END":
                         throw Syntax(tok);
@@ -289,24 +211,17 @@ namespace SqlServerStandIn
             }
             _p++;
             var toks = new List<Tok> { tok };
-            toks.AddRange(Collect(tok.Upper, false));
+            toks.AddRange(Collect(tok.Upper));
             return new SqlStmt { Toks = toks };
-        }
-
-        void SkipTranName()
-        {
-            if (_p < _t.Count && (_t[_p].K == TK.Var || (_t[_p].K == TK.Word && !StmtStart.Contains(_t[_p].Text)))) _p++;
-            if (_p < _t.Count && _t[_p].Is(";")) _p++;
         }
 
         // Collects the rest of a statement: up to ';' or the keyword that starts the next
         // statement, at parenthesis depth 0.
-        List<Tok> Collect(string first, bool stopAtComma)
+        List<Tok> Collect(string first)
         {
             var r = new List<Tok>();
-            int depth = 0, caseDepth = 0;
-            bool sawSelect = false, sawSet = false;
-            Tok prev = _p > 0 ? _t[_p - 1] : null;
+            int depth = 0;
+            bool sawSelect = false;
             while (_p < _t.Count)
             {
                 var k = _t[_p];
@@ -315,29 +230,23 @@ namespace SqlServerStandIn
                     if (k.Text == "(") depth++;
                     else if (k.Text == ")") { if (depth == 0) break; depth--; }
                     else if (k.Text == ";" && depth == 0) { _p++; break; }
-                    else if (k.Text == "," && depth == 0 && stopAtComma) break;
                 }
                 else if (k.K == TK.Word)
                 {
                     string u = k.Upper;
-                    if (u == "CASE") caseDepth++;
-                    else if (u == "END" && caseDepth > 0) { caseDepth--; r.Add(k); _p++; prev = k; continue; }
-                    else if (depth == 0 && caseDepth == 0 && StmtStart.Contains(u))
+                    if (depth == 0 && StmtStart.Contains(u))
                     {
                         bool cont = false;
                         if (u == "SELECT")
                         {
-                            if (prev != null && prev.K == TK.Word && SetOps.Contains(prev.Text)) cont = true;
-                            else if ((first == "INSERT" || first == "WITH") && !sawSelect) cont = true;
+                            if (first == "INSERT" && !sawSelect) cont = true;
                         }
-                        else if (u == "SET" && first == "UPDATE" && !sawSet) { sawSet = true; cont = true; }
                         if (!cont) break;
                     }
                     if (u == "SELECT" || u == "VALUES") sawSelect = true;
                 }
                 r.Add(k);
                 _p++;
-                prev = k;
             }
             return r;
         }
@@ -366,7 +275,6 @@ namespace SqlServerStandIn
     {
         public object Value;
         public bool IsString;
-        public string Type;
     }
 
     sealed class Scope
@@ -378,12 +286,11 @@ namespace SqlServerStandIn
     {
         static readonly HashSet<string> TableHints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "NOLOCK", "READUNCOMMITTED", "ROWLOCK", "UPDLOCK", "HOLDLOCK", "NOWAIT", "READPAST", "TABLOCK",
-            "TABLOCKX", "PAGLOCK", "XLOCK", "INDEX", "FORCESEEK", "SERIALIZABLE", "REPEATABLEREAD", "READCOMMITTED",
+            "NOLOCK",
         };
         static readonly HashSet<string> TextTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "NVARCHAR", "VARCHAR", "NCHAR", "CHAR", "NTEXT", "TEXT", "SYSNAME", "UNIQUEIDENTIFIER", "XML",
+            "NVARCHAR",
         };
 
         readonly SqliteConnection _db;
@@ -393,13 +300,6 @@ namespace SqlServerStandIn
         public Interpreter(SqliteConnection db)
         {
             _db = db;
-            db.CreateFunction("GETDATE", () => Values.FormatDate(DateTime.Now));
-            db.CreateFunction("GETUTCDATE", () => Values.FormatDate(DateTime.UtcNow));
-            db.CreateFunction("SYSDATETIME", () => Values.FormatDate(DateTime.Now));
-            db.CreateFunction("NEWID", () => Guid.NewGuid().ToString().ToUpperInvariant());
-            db.CreateFunction("LEN", (string s) => s == null ? (long?)null : s.TrimEnd(' ').Length);
-            db.CreateFunction("CHARINDEX", (string find, string s) =>
-                find == null || s == null ? (long?)null : s.IndexOf(find, StringComparison.OrdinalIgnoreCase) + 1);
         }
 
         public void Raw(string sql)
@@ -433,40 +333,34 @@ namespace SqlServerStandIn
         // sp_executesql sent as an RPC: @stmt, @params, then the values.
         public void ExecuteSql(List<RpcParam> ps, List<StatementResult> results)
         {
-            var args = ps.Select(p => (Name: string.IsNullOrEmpty(p.Name) ? null : (p.Name.StartsWith("@") ? p.Name : "@" + p.Name), p.Value, p.IsString)).ToList();
+            var args = ps.Select(p => (Name: string.IsNullOrEmpty(p.Name) ? null : p.Name, p.Value)).ToList();
             SpExecuteSql(args, results);
         }
 
-        void SpExecuteSql(List<(string Name, object Value, bool IsString)> args, List<StatementResult> results)
+        void SpExecuteSql(List<(string Name, object Value)> args, List<StatementResult> results)
         {
             if (args.Count == 0)
                 throw new SqlStandInException(201, "Procedure or function 'sp_executesql' expects parameter '@statement', which was not supplied.");
             var stmt = args[0].Value;
             if (stmt == null) return; // sp_executesql NULL runs nothing
             var scope = new Scope();
-            var defs = new List<string>();
             if (args.Count > 1 && args[1].Value is string defText)
             {
                 foreach (var def in Parser.SplitCommas(Lexer.Tokenize(defText)))
                 {
                     if (def.Count == 0 || def[0].K != TK.Var) continue;
-                    string type = string.Concat(def.Skip(1).Where(t => !t.Is("OUTPUT") && !t.Is("OUT")).Select(t => t.Text));
-                    scope.Vars[def[0].Text] = new Var { Type = type, IsString = IsStringType(type) };
-                    defs.Add(def[0].Text);
+                    string type = string.Concat(def.Skip(1).Select(t => t.Text));
+                    scope.Vars[def[0].Text] = new Var { IsString = IsStringType(type) };
                 }
             }
             for (int i = 2; i < args.Count; i++)
             {
-                string name = args[i].Name ?? (i - 2 < defs.Count ? defs[i - 2] : null);
+                string name = args[i].Name;
                 if (name == null)
                     throw new SqlStandInException(8178, "The parameterized query expects a parameter which was not supplied.");
                 if (!scope.Vars.TryGetValue(name, out var v))
-                {
-                    if (defs.Count > 0 || args[1].Value != null)
-                        throw new SqlStandInException(8145, name + " is not a parameter for procedure sp_executesql.");
-                    v = scope.Vars[name] = new Var { IsString = args[i].IsString };
-                }
-                v.Value = Coerce(args[i].Value, v);
+                    throw new SqlStandInException(8145, name + " is not a parameter for procedure sp_executesql.");
+                v.Value = args[i].Value;
             }
             bool savedNoCount = _noCount;
             var savedTemps = _temps;
@@ -486,18 +380,7 @@ namespace SqlServerStandIn
         static bool IsStringType(string type)
         {
             string u = (type ?? "").ToUpperInvariant();
-            return u.Contains("CHAR") || u.Contains("TEXT") || u.Contains("XML") || u.Contains("UNIQUEIDENTIFIER") || u.Contains("SYSNAME");
-        }
-
-        static object Coerce(object value, Var v)
-        {
-            if (value == null) return null;
-            if (v.IsString && !(value is string)) return Convert.ToString(value, CultureInfo.InvariantCulture);
-            string t = (v.Type ?? "").ToUpperInvariant();
-            if (value is string s && (t.Contains("INT") || t == "BIT") &&
-                long.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out long l)) return l;
-            if (value is bool b) return b ? 1L : 0L;
-            return value;
+            return u.Contains("CHAR");
         }
 
         void RunText(string sql, Scope scope, List<StatementResult> results)
@@ -521,59 +404,42 @@ namespace SqlServerStandIn
                     foreach (var x in b.Body) Exec(x, scope, results);
                     break;
                 case DeclareStmt d:
-                    foreach (var (name, type, init) in d.Vars)
+                    foreach (var (name, type) in d.Vars)
                     {
                         if (scope.Vars.ContainsKey(name))
                             throw new SqlStandInException(134, "The variable name '" + name + "' has already been declared. Variable names must be unique within a query batch or stored procedure.");
-                        var v = new Var { Type = type, IsString = IsStringType(type) };
+                        var v = new Var { IsString = IsStringType(type) };
                         scope.Vars[name] = v;
-                        if (init != null) v.Value = Coerce(Eval(init, scope), v);
                     }
                     break;
                 case SetVarStmt sv:
                     {
                         var v = Lookup(scope, sv.Name);
                         object val = Eval(sv.Expr, scope);
-                        if (sv.Op == "+=")
-                            val = v.IsString ? (v.Value == null || val == null ? null : (string)v.Value + Convert.ToString(val, CultureInfo.InvariantCulture))
-                                             : (v.Value == null || val == null ? null : (object)(Convert.ToDouble(v.Value) + Convert.ToDouble(val)));
-                        else if (sv.Op != "=") throw new SqlStandInException(102, "Incorrect syntax near '" + sv.Op + "'.");
-                        v.Value = Coerce(val, v);
+                        if (sv.Op != "=") throw new SqlStandInException(102, "Incorrect syntax near '" + sv.Op + "'.");
+                        v.Value = val;
                         break;
                     }
                 case SetOptionStmt so:
                     if (so.Toks.Count >= 2 && so.Toks[0].Is("NOCOUNT")) _noCount = so.Toks[1].Is("ON");
                     break;
                 case ExecStmt e:
-                    if (e.Dynamic != null)
-                    {
-                        var text = Eval(e.Dynamic, scope);
-                        if (text == null) break;
-                        var saved = _temps;
-                        _temps = new List<string>();
-                        try { RunText(Convert.ToString(text, CultureInfo.InvariantCulture), new Scope(), results); }
-                        finally { DropTemps(_temps); _temps = saved; }
-                        break;
-                    }
                     if (!string.Equals(e.Proc, "sp_executesql", StringComparison.OrdinalIgnoreCase))
                         throw new SqlStandInException(2812, "Could not find stored procedure '" + e.Proc + "'.");
                     {
-                        var args = new List<(string, object, bool)>();
+                        var args = new List<(string, object)>();
                         foreach (var a in e.Args)
                         {
                             if (a.Count >= 2 && a[0].K == TK.Var && a[1].Is("="))
                             {
                                 var expr = a.Skip(2).ToList();
-                                args.Add((a[0].Text, Eval(expr, scope), IsStringExpr(expr, scope)));
+                                args.Add((a[0].Text, Eval(expr, scope)));
                             }
                             else
-                                args.Add((null, Eval(a, scope), IsStringExpr(a, scope)));
+                                args.Add((null, Eval(a, scope)));
                         }
                         SpExecuteSql(args, results);
                     }
-                    break;
-                case TranStmt t:
-                    Raw(t.Kind == "BEGIN" ? "BEGIN" : t.Kind);
                     break;
             }
         }
@@ -585,15 +451,11 @@ namespace SqlServerStandIn
             return v;
         }
 
-        static bool IsStringExpr(List<Tok> toks, Scope scope) =>
-            toks.Any(t => t.K == TK.Str || (t.K == TK.Var && scope.Vars.TryGetValue(t.Text, out var v) && v.IsString));
-
         object Eval(List<Tok> toks, Scope scope)
         {
             if (toks.Count == 0) throw new SqlStandInException(102, "Incorrect syntax: missing expression.");
-            if (toks.Count == 1 && toks[0].K == TK.Var && !toks[0].Text.StartsWith("@@")) return Lookup(scope, toks[0].Text).Value;
+            if (toks.Count == 1 && toks[0].K == TK.Var) return Lookup(scope, toks[0].Text).Value;
             if (toks.Count == 1 && toks[0].K == TK.Str) return Lexer.Unquote(toks[0].Text);
-            if (toks.Count == 1 && toks[0].Is("NULL")) return null;
             using var cmd = _db.CreateCommand();
             cmd.CommandText = "SELECT " + Translate(toks, scope, cmd, out _);
             var r = cmd.ExecuteScalar();
@@ -610,7 +472,7 @@ namespace SqlServerStandIn
         void RunSql(List<Tok> toks, Scope scope, List<StatementResult> results)
         {
             string first = toks[0].Upper;
-            ushort curCmd = first switch { "SELECT" => 0xC1, "INSERT" => 0xC3, "DELETE" => 0xC4, "UPDATE" => 0xC5, "WITH" => 0xC1, _ => 0 };
+            ushort curCmd = first switch { "SELECT" => 0xC1, "INSERT" => 0xC3, "DELETE" => 0xC4, _ => 0 };
             using var cmd = _db.CreateCommand();
             cmd.CommandText = Translate(toks, scope, cmd, out string createdTemp);
             using (var reader = cmd.ExecuteReader())
@@ -664,7 +526,6 @@ namespace SqlServerStandIn
             createdTemp = null;
             var sb = new StringBuilder();
             bool createTable = toks.Count > 2 && toks[0].Is("CREATE") && toks[1].Is("TABLE");
-            string limit = null;
             int depth = 0;
             string lastEmitted = null;
 
@@ -700,20 +561,6 @@ namespace SqlServerStandIn
                         break;
                     case TK.Var:
                         {
-                            string u = k.Upper;
-                            if (u.StartsWith("@@"))
-                            {
-                                Emit(u switch
-                                {
-                                    "@@IDENTITY" => "last_insert_rowid()",
-                                    "@@ROWCOUNT" => "changes()",
-                                    "@@TRANCOUNT" => _db.State == System.Data.ConnectionState.Open ? "0" : "0",
-                                    "@@VERSION" => "'Microsoft SQL Server stand-in (SQLite)'",
-                                    "@@SPID" => "1",
-                                    _ => throw new SqlStandInException(50000, k.Text + " is not supported by the SQL Server stand-in"),
-                                });
-                                break;
-                            }
                             var v = Lookup(scope, k.Text);
                             if (!cmd.Parameters.Contains(k.Text))
                                 cmd.Parameters.AddWithValue(k.Text, v.Value ?? DBNull.Value);
@@ -725,13 +572,6 @@ namespace SqlServerStandIn
                         else Emit(k.Text);
                         break;
                     case TK.Punct:
-                        if (k.Text == "(" && i + 2 < toks.Count && toks[i + 1].Is("MAX") && toks[i + 2].Is(")")) { i += 2; break; }
-                        if (k.Text == "(" && i + 1 < toks.Count && toks[i + 1].K == TK.Word && TableHints.Contains(toks[i + 1].Text)
-                            && (i == 0 || !toks[i - 1].Is("INDEX")))
-                        {
-                            i = SkipParens(toks, i);
-                            break;
-                        }
                         if (k.Text == "(") depth++;
                         if (k.Text == ")") depth--;
                         Emit(k.Text);
@@ -740,26 +580,13 @@ namespace SqlServerStandIn
                         {
                             string u = k.Upper;
                             bool nextDot = i + 1 < toks.Count && toks[i + 1].Is(".");
-                            if ((u == "DBO" || u == "SYS") && nextDot) { i++; break; }
-                            if (nextDot && i + 2 < toks.Count && toks[i + 2].Is(".")) { i += 2; break; } // db..table
+                            if (u == "DBO" && nextDot) { i++; break; }
                             if (u == "WITH" && i + 2 < toks.Count && toks[i + 1].Is("(") && toks[i + 2].K == TK.Word && TableHints.Contains(toks[i + 2].Text))
                             {
                                 i = SkipParens(toks, i + 1);
                                 break;
                             }
                             if (u == "COLLATE") { i++; break; }
-                            if (u == "TOP" && depth == 0 && i + 1 < toks.Count)
-                            {
-                                if (toks[i + 1].K == TK.Num) { limit = toks[i + 1].Text; i++; break; }
-                                if (toks[i + 1].Is("(") && i + 3 < toks.Count && toks[i + 3].Is(")"))
-                                {
-                                    var lt = toks[i + 2];
-                                    if (lt.K == TK.Var) { var v = Lookup(scope, lt.Text); if (!cmd.Parameters.Contains(lt.Text)) cmd.Parameters.AddWithValue(lt.Text, v.Value ?? DBNull.Value); }
-                                    limit = lt.Text;
-                                    i += 3;
-                                    break;
-                                }
-                            }
                             if (u == "ISNULL") { Emit("IFNULL"); break; }
                             if (createTable && i == 1 && toks[2].K == TK.Word && toks[2].Text.StartsWith("#"))
                             {
@@ -768,7 +595,7 @@ namespace SqlServerStandIn
                                 break;
                             }
                             if (k.Text.StartsWith("#")) { Emit("\"" + k.Text + "\""); break; }
-                            if (createTable && depth == 1 && i > 0 && (toks[i - 1].K == TK.Word || toks[i - 1].K == TK.Ident) && !toks[i - 1].Is("KEY"))
+                            if (createTable && depth == 1 && i > 0 && (toks[i - 1].K == TK.Word || toks[i - 1].K == TK.Ident))
                             {
                                 if (TextTypes.Contains(u))
                                 {
@@ -776,18 +603,10 @@ namespace SqlServerStandIn
                                     if (i + 1 < toks.Count && toks[i + 1].Is("("))
                                     {
                                         int close = SkipParens(toks, i + 1);
-                                        if (!(close == i + 3 && toks[i + 2].Is("MAX")))
-                                            for (int j = i + 1; j <= close; j++) Emit(toks[j].Text);
+                                        for (int j = i + 1; j <= close; j++) Emit(toks[j].Text);
                                         i = close;
                                     }
                                     Emit("COLLATE NOCASE");
-                                    break;
-                                }
-                                if ((u == "INT" || u == "BIGINT" || u == "SMALLINT" || u == "TINYINT") && i + 1 < toks.Count && toks[i + 1].Is("IDENTITY"))
-                                {
-                                    Emit("INTEGER");
-                                    i++;
-                                    if (i + 1 < toks.Count && toks[i + 1].Is("(")) i = SkipParens(toks, i + 1);
                                     break;
                                 }
                             }
@@ -796,7 +615,6 @@ namespace SqlServerStandIn
                         }
                 }
             }
-            if (limit != null) Emit("LIMIT " + limit);
             return sb.ToString();
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for SQL Server (for the Process Manager and HD6 help-desk databases), used only so
 // the components can be run and tested here. One client connection: TDS 7.4 packets in
-// (PRELOGIN, LOGIN7, SQL batch, RPC, transaction manager, attention), token streams out.
+// (PRELOGIN, LOGIN7, SQL batch, RPC, transaction manager), token streams out.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,7 +13,7 @@ namespace SqlServerStandIn
 {
     public sealed class TdsSession
     {
-        const byte PktSqlBatch = 1, PktRpc = 3, PktReply = 4, PktAttention = 6, PktTransMgr = 14, PktLogin7 = 16, PktPrelogin = 18;
+        const byte PktSqlBatch = 1, PktRpc = 3, PktReply = 4, PktTransMgr = 14, PktLogin7 = 16, PktPrelogin = 18;
 
         // SQL_Latin1_General_CP1_CI_AS
         static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
@@ -53,13 +53,6 @@ namespace SqlServerStandIn
                         case PktSqlBatch: HandleBatch(data, status); break;
                         case PktRpc: HandleRpc(data, status); break;
                         case PktTransMgr: HandleTransMgr(data, status); break;
-                        case PktAttention:
-                            {
-                                var w = new TokenWriter();
-                                w.Done(0x20, 0, 0, TokenWriter.DONE);
-                                Send(w);
-                                break;
-                            }
                         default:
                             {
                                 var w = new TokenWriter();
@@ -265,7 +258,7 @@ namespace SqlServerStandIn
             var w = new TokenWriter();
             ResetIfAsked(status, w);
             int off = SkipAllHeaders(d);
-            ushort req = BitConverter.ToUInt16(d, off); off += 2;
+            ushort req = BitConverter.ToUInt16(d, off);
             try
             {
                 switch (req)
@@ -276,13 +269,6 @@ namespace SqlServerStandIn
                     case 7: // commit: name, flags [, isolation, name]
                     case 8: // rollback
                         {
-                            string name = ReadBVarchar(d, ref off);
-                            byte flags = off < d.Length ? d[off++] : (byte)0;
-                            if (req == 8 && name.Length > 0)
-                            {
-                                _interp.Raw("ROLLBACK TO SAVEPOINT \"" + name.Replace("\"", "\"\"") + "\"");
-                                break;
-                            }
                             if (_txnDescriptor == 0)
                                 throw new SqlStandInException(req == 7 ? 3902 : 3903, req == 7
                                     ? "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION."
@@ -292,13 +278,6 @@ namespace SqlServerStandIn
                             var old = Descriptor(_txnDescriptor);
                             _txnDescriptor = 0;
                             w.EnvChangeBytes((byte)(req == 7 ? 9 : 10), new byte[0], old);
-                            if ((flags & 1) != 0) Begin(w);
-                            break;
-                        }
-                    case 9: // save
-                        {
-                            string name = ReadBVarchar(d, ref off);
-                            _interp.Raw("SAVEPOINT \"" + name.Replace("\"", "\"\"") + "\"");
                             break;
                         }
                     default:
@@ -324,15 +303,6 @@ namespace SqlServerStandIn
         }
 
         static byte[] Descriptor(long v) => BitConverter.GetBytes(v);
-
-        static string ReadBVarchar(byte[] d, ref int off)
-        {
-            if (off >= d.Length) return "";
-            int n = d[off++];
-            string s = Encoding.Unicode.GetString(d, off, n * 2);
-            off += n * 2;
-            return s;
-        }
 
         // ---------- results ----------
 
@@ -386,7 +356,6 @@ namespace SqlServerStandIn
     {
         public string Name;
         public object Value; // null for SQL NULL
-        public bool IsString;
     }
 
     // Reads the RPC request body: procedure name or id, then typed parameters.
@@ -408,7 +377,7 @@ namespace SqlServerStandIn
             if (n == 0xFFFF)
             {
                 ushort id = UShort();
-                return id switch { 10 => "sp_executesql", 11 => "sp_prepare", 12 => "sp_execute", 13 => "sp_prepexec", 15 => "sp_unprepare", _ => "procid " + id };
+                return id switch { 10 => "sp_executesql", _ => "procid " + id };
             }
             var s = Encoding.Unicode.GetString(_d, _o, n * 2);
             _o += n * 2;
@@ -429,14 +398,9 @@ namespace SqlServerStandIn
                     {
                         B();
                         int len = B();
-                        p.Value = len switch { 0 => null, 1 => (long)B(), 2 => (long)BitConverter.ToInt16(Bytes(2), 0), 4 => (long)Int(), 8 => BitConverter.ToInt64(Bytes(8), 0), _ => throw new InvalidDataException("INTN length") };
+                        p.Value = len switch { 4 => (long)Int(), _ => throw new InvalidDataException("INTN length") };
                         break;
                     }
-                case 0x30: p.Value = (long)B(); break;
-                case 0x34: p.Value = (long)BitConverter.ToInt16(Bytes(2), 0); break;
-                case 0x38: p.Value = (long)Int(); break;
-                case 0x7F: p.Value = BitConverter.ToInt64(Bytes(8), 0); break;
-                case 0x32: p.Value = (long)B(); break;
                 case 0x68: // BITN
                     {
                         B();
@@ -444,82 +408,10 @@ namespace SqlServerStandIn
                         p.Value = len == 0 ? null : (object)(long)(B() != 0 ? 1 : 0);
                         break;
                     }
-                case 0x6D: // FLTN
+                case 0xE7:
                     {
-                        B();
-                        int len = B();
-                        p.Value = len == 0 ? null : len == 4 ? (object)(double)BitConverter.ToSingle(Bytes(4), 0) : BitConverter.ToDouble(Bytes(8), 0);
-                        break;
-                    }
-                case 0x3E: p.Value = BitConverter.ToDouble(Bytes(8), 0); break;
-                case 0x3B: p.Value = (double)BitConverter.ToSingle(Bytes(4), 0); break;
-                case 0x6E: // MONEYN
-                    {
-                        B();
-                        int len = B();
-                        if (len == 0) p.Value = null;
-                        else if (len == 4) p.Value = Int() / 10000.0;
-                        else { long hi = (uint)Int(); long lo = (uint)Int(); p.Value = ((hi << 32) | lo) / 10000.0; }
-                        break;
-                    }
-                case 0x6A: case 0x6C: // DECIMALN / NUMERICN
-                    {
-                        B(); B(); int scale = B();
-                        int len = B();
-                        if (len == 0) { p.Value = null; break; }
-                        int sign = B();
-                        var mag = Bytes(len - 1);
-                        var big = new System.Numerics.BigInteger(mag, isUnsigned: true, isBigEndian: false);
-                        double v = (double)big / Math.Pow(10, scale);
-                        p.Value = sign == 1 ? v : -v;
-                        break;
-                    }
-                case 0x6F: // DATETIMN
-                    {
-                        B();
-                        int len = B();
-                        if (len == 0) { p.Value = null; break; }
-                        if (len == 4)
-                        {
-                            int days = BitConverter.ToUInt16(Bytes(2), 0), mins = BitConverter.ToUInt16(Bytes(2), 0);
-                            p.Value = Values.FormatDate(new DateTime(1900, 1, 1).AddDays(days).AddMinutes(mins));
-                        }
-                        else
-                        {
-                            int days = Int(); uint ticks = (uint)Int();
-                            p.Value = Values.FormatDate(new DateTime(1900, 1, 1).AddDays(days).AddMilliseconds(Math.Round(ticks * 10 / 3.0)));
-                        }
-                        break;
-                    }
-                case 0x28: case 0x29: case 0x2A: case 0x2B: // DATE, TIME, DATETIME2, DATETIMEOFFSET
-                    {
-                        int scale = type == 0x28 ? 0 : B();
-                        int len = B();
-                        if (len == 0) { p.Value = null; break; }
-                        var b = Bytes(len);
-                        int tl = type == 0x28 ? 0 : scale <= 2 ? 3 : scale <= 4 ? 4 : 5;
-                        long t = 0;
-                        for (int i = tl - 1; i >= 0; i--) t = (t << 8) | b[i];
-                        long ticks = (long)(t * Math.Pow(10, 7 - scale));
-                        if (type == 0x29) { p.Value = new TimeSpan(ticks).ToString(); break; }
-                        int days = b[tl] | (b[tl + 1] << 8) | (b[tl + 2] << 16);
-                        p.Value = Values.FormatDate(new DateTime(1, 1, 1).AddDays(days).AddTicks(ticks));
-                        break;
-                    }
-                case 0x24: // GUID
-                    {
-                        B();
-                        int len = B();
-                        p.Value = len == 0 ? null : new Guid(Bytes(16)).ToString().ToUpperInvariant();
-                        p.IsString = true;
-                        break;
-                    }
-                case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
-                    {
-                        bool unicode = type == 0xE7 || type == 0xEF;
-                        bool binary = type == 0xA5 || type == 0xAD;
                         ushort max = UShort();
-                        if (!binary) Bytes(5);
+                        Bytes(5);
                         byte[] raw;
                         if (max == 0xFFFF) raw = ReadPlp();
                         else
@@ -527,18 +419,7 @@ namespace SqlServerStandIn
                             ushort len = UShort();
                             raw = len == 0xFFFF ? null : Bytes(len);
                         }
-                        p.Value = raw == null ? null : binary ? raw : (object)(unicode ? Encoding.Unicode.GetString(raw) : Encoding.Latin1.GetString(raw));
-                        p.IsString = !binary;
-                        break;
-                    }
-                case 0x63: case 0x23: case 0x22: // NTEXT, TEXT, IMAGE
-                    {
-                        Int();
-                        if (type != 0x22) Bytes(5);
-                        int len = Int();
-                        byte[] raw = len == -1 ? null : Bytes(len);
-                        p.Value = raw == null ? null : type == 0x22 ? raw : (object)(type == 0x63 ? Encoding.Unicode.GetString(raw) : Encoding.Latin1.GetString(raw));
-                        p.IsString = type != 0x22;
+                        p.Value = raw == null ? null : Encoding.Unicode.GetString(raw);
                         break;
                     }
                 default:
