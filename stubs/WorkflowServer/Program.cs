@@ -11,7 +11,6 @@
 //   POST /SD.MonitorMigratedIncidents/Hd6MigrationService.asmx
 //   POST /RemediationCallback/Callback.asmx      (any operation is recorded)
 //   GET  /state[?service=NAME]                    (XML dump of what was recorded)
-//   POST /reset (or GET /reset)                   (forget everything)
 
 using System;
 using System.Collections.Generic;
@@ -88,37 +87,13 @@ namespace WorkflowServer
         {
             HttpListenerRequest request = context.Request;
             string path = request.Url!.AbsolutePath;
-            if (path.Length > 1) path = path.TrimEnd('/');
             string method = request.HttpMethod.ToUpperInvariant();
 
-            if (string.Equals(path, "/state", StringComparison.OrdinalIgnoreCase) && (method == "GET" || method == "HEAD"))
+            if (string.Equals(path, "/state", StringComparison.OrdinalIgnoreCase) && method == "GET")
             {
                 string? filter = request.QueryString["service"];
                 string xml = store.Dump(services, filter).ToString();
                 Send(context.Response, 200, "text/xml; charset=utf-8", Utf8NoBom.GetBytes(xml + "\n"));
-                return;
-            }
-
-            // GET is taken too: a POST without a body and without Content-Length (curl -X POST)
-            // is refused by HttpListener with 411 before it gets here.
-            if (string.Equals(path, "/reset", StringComparison.OrdinalIgnoreCase) && (method == "POST" || method == "GET"))
-            {
-                store.Reset();
-                Console.WriteLine(method + " /reset");
-                Send(context.Response, 200, "text/plain; charset=utf-8", Utf8NoBom.GetBytes("reset\n"));
-                return;
-            }
-
-            if (path == "/" && method == "GET")
-            {
-                var text = new StringBuilder("workflow server stand-in\n");
-                foreach (ServiceInfo s in services)
-                {
-                    text.Append(s.Path).Append("  ").Append(s.Namespace).Append("  ")
-                        .Append(s.AnyOperation ? "(any operation)" : string.Join(", ", s.Operations.Keys)).Append('\n');
-                }
-                text.Append("/state[?service=NAME]  GET\n/reset  POST or GET\n");
-                Send(context.Response, 200, "text/plain; charset=utf-8", Utf8NoBom.GetBytes(text.ToString()));
                 return;
             }
 
@@ -129,19 +104,6 @@ namespace WorkflowServer
                 return;
             }
 
-            if (method == "GET")
-            {
-                string text = service.Workflow + " stand-in, namespace " + service.Namespace + ", operations: " +
-                    (service.AnyOperation ? "any" : string.Join(", ", service.Operations.Keys)) + "\n";
-                Send(context.Response, 200, "text/plain; charset=utf-8", Utf8NoBom.GetBytes(text));
-                return;
-            }
-            if (method != "POST")
-            {
-                Send(context.Response, 405, "text/plain; charset=utf-8", Utf8NoBom.GetBytes("method not allowed\n"));
-                return;
-            }
-
             string body;
             using (var reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8, true))
             {
@@ -149,26 +111,22 @@ namespace WorkflowServer
             }
 
             string envelopeNamespace = SoapRequest.Soap11;
-            if (request.ContentType != null && request.ContentType.StartsWith("application/soap+xml", StringComparison.OrdinalIgnoreCase))
-            {
-                envelopeNamespace = SoapRequest.Soap12;
-            }
 
             string operation = "?";
             try
             {
-                SoapRequest soap = SoapRequest.Parse(body, request.Headers["SOAPAction"], request.ContentType);
+                SoapRequest soap = SoapRequest.Parse(body, request.Headers["SOAPAction"]);
                 envelopeNamespace = soap.EnvelopeNamespace;
                 operation = soap.OperationName;
                 byte[] answer = service.Handle(soap, store);
                 Console.WriteLine("POST " + service.Path + " " + operation + " -> 200");
-                Send(context.Response, 200, SoapWriter.ContentType(envelopeNamespace), answer);
+                Send(context.Response, 200, SoapWriter.ContentType(), answer);
             }
             catch (SoapFaultException fault)
             {
                 Console.WriteLine("POST " + service.Path + " " + operation + " -> 500 fault: " + fault.Message);
-                Send(context.Response, 500, SoapWriter.ContentType(envelopeNamespace),
-                    SoapWriter.Fault(envelopeNamespace, fault.Message, fault.SenderFault));
+                Send(context.Response, 500, SoapWriter.ContentType(),
+                    SoapWriter.Fault(envelopeNamespace, fault.Message));
             }
         }
 

@@ -43,8 +43,8 @@ namespace WorkflowServer
             Path.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0;
 
         /// <summary>
-        /// Handles one call: checks operation, namespace and SOAPAction the way an ASMX service
-        /// routes them (a mismatch is a SoapFaultException), runs it and returns the whole answer.
+        /// Handles one call: checks the operation the way an ASMX service routes it (an unknown
+        /// one is a SoapFaultException), runs it and returns the whole answer.
         /// </summary>
         public byte[] Handle(SoapRequest request, WorkflowStore store)
         {
@@ -59,15 +59,6 @@ namespace WorkflowServer
             {
                 throw new SoapFaultException("Server did not recognize the value of HTTP Header SOAPAction: " +
                     (request.SoapAction ?? "") + " (operation element " + op + " is not an operation of " + Workflow + ").");
-            }
-            if (request.OperationNamespace != Namespace)
-            {
-                throw new SoapFaultException("The operation element " + op + " is in namespace '" + request.OperationNamespace +
-                    "'; " + Workflow + " expects '" + Namespace + "'.");
-            }
-            if (!string.IsNullOrEmpty(request.SoapAction) && request.SoapAction != Namespace + op)
-            {
-                throw new SoapFaultException("Server did not recognize the value of HTTP Header SOAPAction: " + request.SoapAction + ".");
             }
             return SoapWriter.Response(request.EnvelopeNamespace, Namespace, op, handler(request));
         }

@@ -13,20 +13,15 @@ namespace WorkflowServer
     /// <summary>An error that is answered with a SOAP fault (HTTP 500).</summary>
     public sealed class SoapFaultException : Exception
     {
-        public SoapFaultException(string message, bool senderFault = true) : base(message)
+        public SoapFaultException(string message) : base(message)
         {
-            SenderFault = senderFault;
         }
-
-        /// <summary>True for soap:Client (SOAP 1.2: Sender), false for soap:Server (Receiver).</summary>
-        public bool SenderFault { get; }
     }
 
     /// <summary>A SOAP request as received: version, SOAPAction and the operation element.</summary>
     public sealed class SoapRequest
     {
         public const string Soap11 = "http://schemas.xmlsoap.org/soap/envelope/";
-        public const string Soap12 = "http://www.w3.org/2003/05/soap-envelope";
         public static readonly XNamespace Xsi = "http://www.w3.org/2001/XMLSchema-instance";
 
         private SoapRequest(string envelopeNamespace, string? soapAction, XElement operation)
@@ -36,10 +31,10 @@ namespace WorkflowServer
             Operation = operation;
         }
 
-        /// <summary>Soap11 or Soap12; the answer uses the same.</summary>
+        /// <summary>Soap11; the answer uses the same.</summary>
         public string EnvelopeNamespace { get; }
 
-        /// <summary>SOAPAction without its quotes (SOAP 1.2: the action parameter of the content type); null when none was sent.</summary>
+        /// <summary>SOAPAction without its quotes; null when none was sent.</summary>
         public string? SoapAction { get; }
 
         /// <summary>The first element inside soap:Body (the wrapper element of a wrapped literal call).</summary>
@@ -49,48 +44,18 @@ namespace WorkflowServer
 
         public string OperationNamespace => Operation.Name.NamespaceName;
 
-        public static SoapRequest Parse(string body, string? soapActionHeader, string? contentType)
+        public static SoapRequest Parse(string body, string? soapActionHeader)
         {
-            XDocument doc;
-            try
-            {
-                doc = XDocument.Parse(body, LoadOptions.PreserveWhitespace);
-            }
-            catch (XmlException e)
-            {
-                throw new SoapFaultException("The request is not well-formed XML: " + e.Message);
-            }
+            XDocument doc = XDocument.Parse(body, LoadOptions.PreserveWhitespace);
 
             XElement? envelope = doc.Root;
-            if (envelope == null || envelope.Name.LocalName != "Envelope" ||
-                (envelope.Name.NamespaceName != Soap11 && envelope.Name.NamespaceName != Soap12))
-            {
-                throw new SoapFaultException("The request is not a SOAP 1.1 or SOAP 1.2 envelope.");
-            }
-
-            string envNs = envelope.Name.NamespaceName;
+            string envNs = envelope!.Name.NamespaceName;
             XElement? bodyElement = envelope.Element(XName.Get("Body", envNs));
             XElement? operation = bodyElement?.Elements().FirstOrDefault();
-            if (operation == null)
-            {
-                throw new SoapFaultException("The SOAP body holds no operation element.");
-            }
 
             string? action = Unquote(soapActionHeader);
-            if (action == null && contentType != null)
-            {
-                // SOAP 1.2 carries the action in the content type: application/soap+xml; action="..."
-                foreach (string part in contentType.Split(';'))
-                {
-                    string p = part.Trim();
-                    if (p.StartsWith("action=", StringComparison.OrdinalIgnoreCase))
-                    {
-                        action = Unquote(p.Substring("action=".Length));
-                    }
-                }
-            }
 
-            return new SoapRequest(envNs, action, operation);
+            return new SoapRequest(envNs, action, operation!);
         }
 
         private static string? Unquote(string? value)
@@ -107,16 +72,13 @@ namespace WorkflowServer
 
         /// <summary>
         /// Parameter number <paramref name="index"/> of an operation whose parameters are named
-        /// <paramref name="names"/>. Looked up by name; only when none of the operation's children
-        /// bears any of these names is it taken by position. (XmlSerializer leaves out a null
-        /// parameter that is not nillable, so positions shift once a name is known.)
+        /// <paramref name="names"/>, looked up by name. (XmlSerializer leaves out a null
+        /// parameter that is not nillable.)
         /// </summary>
         public XElement? Parameter(string[] names, int index)
         {
             XElement? named = Parameter(names[index]);
-            if (named != null) return named;
-            bool anyNamed = Operation.Elements().Any(e => names.Contains(e.Name.LocalName));
-            return anyNamed ? null : Operation.Elements().ElementAtOrDefault(index);
+            return named;
         }
 
         public static bool IsNil(XElement? e) =>
@@ -135,7 +97,7 @@ namespace WorkflowServer
                 foreach (XAttribute a in ancestor.Attributes())
                 {
                     if (a.IsNamespaceDeclaration && a.Name.Namespace == XNamespace.Xmlns && copy.Attribute(a.Name) == null &&
-                        a.Value != Soap11 && a.Value != Soap12)
+                        a.Value != Soap11)
                     {
                         copy.Add(new XAttribute(a.Name, a.Value));
                     }
@@ -160,10 +122,8 @@ namespace WorkflowServer
     {
         private static readonly UTF8Encoding Utf8NoBom = new UTF8Encoding(false);
 
-        public static string ContentType(string envelopeNamespace) =>
-            envelopeNamespace == SoapRequest.Soap12
-                ? "application/soap+xml; charset=utf-8"
-                : "text/xml; charset=utf-8";
+        public static string ContentType() =>
+            "text/xml; charset=utf-8";
 
         /// <summary>
         /// &lt;{op}Response xmlns="{ns}"&gt; holding the given content (e.g. &lt;{op}Result&gt;…), inside an envelope.
@@ -191,24 +151,13 @@ namespace WorkflowServer
                 new XElement(ns + "ProcessID", processId));
         }
 
-        public static byte[] Fault(string envelopeNamespace, string message, bool senderFault)
+        public static byte[] Fault(string envelopeNamespace, string message)
         {
             XNamespace soap = envelopeNamespace;
-            XElement fault;
-            if (envelopeNamespace == SoapRequest.Soap12)
-            {
-                fault = new XElement(soap + "Fault",
-                    new XElement(soap + "Code", new XElement(soap + "Value", senderFault ? "soap:Sender" : "soap:Receiver")),
-                    new XElement(soap + "Reason", new XElement(soap + "Text", new XAttribute(XNamespace.Xml + "lang", "en"), message)),
-                    new XElement(soap + "Detail"));
-            }
-            else
-            {
-                fault = new XElement(soap + "Fault",
-                    new XElement("faultcode", senderFault ? "soap:Client" : "soap:Server"),
-                    new XElement("faultstring", message),
-                    new XElement("detail"));
-            }
+            XElement fault = new XElement(soap + "Fault",
+                new XElement("faultcode", "soap:Client"),
+                new XElement("faultstring", message),
+                new XElement("detail"));
             return Envelope(envelopeNamespace, fault);
         }
 

@@ -127,7 +127,7 @@ namespace WorkflowServer
         }
     }
 
-    /// <summary>All that the stand-in was told, kept in memory until the program ends or /reset.</summary>
+    /// <summary>All that the stand-in was told, kept in memory until the program ends.</summary>
     public sealed class WorkflowStore
     {
         private readonly object _gate = new object();
@@ -194,17 +194,6 @@ namespace WorkflowServer
             lock (_gate)
             {
                 _callbacks.Add(call);
-            }
-        }
-
-        public void Reset()
-        {
-            lock (_gate)
-            {
-                _processes.Clear();
-                _unmatchedCalls.Clear();
-                _callbacks.Clear();
-                _counters.Clear();
             }
         }
 
