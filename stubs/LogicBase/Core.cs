@@ -28,7 +28,6 @@ namespace LogicBase.Core
 			var reasons = new InvalidReasonsList();
 			foreach (PropertyInfo property in GetType().GetProperties())
 			{
-				if (property.GetIndexParameters().Length > 0) continue;
 				bool stringRule = property.IsDefined(typeof(StringNotEmptyRuleAttribute), true);
 				bool valueRule = property.IsDefined(typeof(VariableOrValueNotEmptyRuleAttribute), true);
 				bool nullRule = property.IsDefined(typeof(NullValueRuleAttribute), true);
@@ -79,21 +78,11 @@ namespace LogicBase.Core
 	[AttributeUsage(AttributeTargets.Property)]
 	public class VariableTypeAttribute : Attribute
 	{
-		public VariableTypeAttribute(Type type) : this(type, false, false) { }
-		public VariableTypeAttribute(Type type, bool isArray) : this(type, isArray, false) { }
-		public VariableTypeAttribute(Type type, bool isArray, bool isOutputVariableName)
-		{
-			Type = type;
-			IsArray = isArray;
-			IsOutputVariableName = isOutputVariableName;
-		}
-		public VariableTypeAttribute(string typePropertyName, bool isArray, bool isOutputVariableName)
-			: this((Type)null, isArray, isOutputVariableName) { TypePropertyName = typePropertyName; }
+		public VariableTypeAttribute(Type type) { }
+		public VariableTypeAttribute(Type type, bool isArray) { }
+		public VariableTypeAttribute(Type type, bool isArray, bool isOutputVariableName) { }
+		public VariableTypeAttribute(string typePropertyName, bool isArray, bool isOutputVariableName) { }
 
-		public Type Type { get; private set; }
-		public string TypePropertyName { get; private set; }
-		public bool IsArray { get; private set; }
-		public bool IsOutputVariableName { get; private set; }
 		public bool New { get; set; }
 	}
 
@@ -108,8 +97,7 @@ namespace LogicBase.Core
 	[AttributeUsage(AttributeTargets.Class)]
 	public class ComponentNameAttribute : Attribute
 	{
-		public ComponentNameAttribute(string name) { Name = name; }
-		public string Name { get; private set; }
+		public ComponentNameAttribute(string name) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

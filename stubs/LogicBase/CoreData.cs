@@ -33,20 +33,9 @@ namespace LogicBase.Core.Data
 	/// <summary>A variable a step declares.</summary>
 	public class DataDefinition
 	{
-		public DataDefinition(string name, Type type) : this(name, type, false) { }
-		public DataDefinition(string name, Type type, bool isArray) : this(name, type, isArray, true) { }
-		public DataDefinition(string name, Type type, bool isArray, bool canBeNull)
-		{
-			Name = name;
-			DataType = type;
-			IsArray = isArray;
-			CanBeNull = canBeNull;
-		}
-
-		public string Name { get; private set; }
-		public Type DataType { get; private set; }
-		public bool IsArray { get; private set; }
-		public bool CanBeNull { get; private set; }
+		public DataDefinition(string name, Type type) { }
+		public DataDefinition(string name, Type type, bool isArray) { }
+		public DataDefinition(string name, Type type, bool isArray, bool canBeNull) { }
 	}
 
 	public class DataDefinitionCollection
@@ -56,12 +45,8 @@ namespace LogicBase.Core.Data
 		public DataDefinition[] Definitions { get { return definitions.ToArray(); } }
 	}
 
-	/// <summary>Creates values of one workflow data type.</summary>
-	public interface IDataHandler
-	{
-		Type DataType { get; }
-		object CreateNew(bool array);
-	}
+	/// <summary>The handler of one workflow data type.</summary>
+	public interface IDataHandler { }
 
 	/// <summary>Marks a handler whose type may be held in arrays.</summary>
 	public interface IMultipleValueDataHandler { }
@@ -81,22 +66,12 @@ namespace LogicBase.Core.Data
 
 		public class MultipleValueDataHandler : IDataHandler, IMultipleValueDataHandler
 		{
-			public MultipleValueDataHandler(Type type) { DataType = type; }
-			public Type DataType { get; private set; }
-			public object CreateNew(bool array)
-			{
-				return array ? Array.CreateInstance(DataType, 0) : Activator.CreateInstance(DataType);
-			}
+			public MultipleValueDataHandler(Type type) { }
 		}
 
 		public class EnumValueDataHandler : IDataHandler
 		{
-			public EnumValueDataHandler(Type type) { DataType = type; }
-			public Type DataType { get; private set; }
-			public object CreateNew(bool array)
-			{
-				return array ? Array.CreateInstance(DataType, 0) : Enum.ToObject(DataType, 0);
-			}
+			public EnumValueDataHandler(Type type) { }
 		}
 	}
 }
@@ -129,7 +104,7 @@ namespace LogicBase.Core.Data.DataTypes
 		public object GetValue(IData data)
 		{
 			object value = string.IsNullOrEmpty(VariableName) ? (Value ?? DefaultValue) : data[VariableName];
-			if (value == null || DataType == null || DataType.IsInstanceOfType(value)) return value;
+			if (value == null || DataType.IsInstanceOfType(value)) return value;
 			if (DataType.IsEnum)
 				return value is string ? Enum.Parse(DataType, (string)value, true) : Enum.ToObject(DataType, value);
 			if (DataType == typeof(string)) return Convert.ToString(value, CultureInfo.InvariantCulture);

@@ -15,7 +15,7 @@ namespace LogicBase.Core.Utilities
 	public static class DesignMode
 	{
 		/// <summary>True only inside the workflow designer; a host running steps leaves it false.</summary>
-		public static bool IsInDesignMode { get; set; }
+		public static bool IsInDesignMode { get; }
 	}
 
 	/// <summary>Values a workflow keeps for the thread that runs it, such as an open transaction.</summary>

@@ -26,14 +26,11 @@ namespace LogicBase.Core.Ensemble
 		public class TaskRecord
 		{
 			public Task Task { get; set; }
-			public string ResponseUrl { get; set; }
-			public string ResponseLinkText { get; set; }
 			public List<TaskAssignment> Assignments { get; } = new List<TaskAssignment>();
 			public bool Completed { get; set; }
 			public string CompletedBy { get; set; }
 			public string Comments { get; set; }
 			public bool Removed { get; set; }
-			public string RemovedReason { get; set; }
 		}
 
 		internal class User
@@ -163,8 +160,6 @@ namespace LogicBase.Core.Ensemble.WorkflowTasks
 				ProcessManagerServer.Tasks[task.TaskID] = new ProcessManagerServer.TaskRecord
 				{
 					Task = ProcessManagerServer.Copy(task),
-					ResponseUrl = responseUrl,
-					ResponseLinkText = responseLinkText,
 				};
 		}
 
@@ -193,7 +188,6 @@ namespace LogicBase.Core.Ensemble.WorkflowTasks
 			{
 				ProcessManagerServer.TaskRecord record = ProcessManagerServer.FindTask(taskId);
 				record.Removed = true;
-				record.RemovedReason = reason;
 			}
 		}
 	}
@@ -255,7 +249,7 @@ namespace LogicBase.Core.Ensemble.ReportingStorageGateway
 		public object PayLoad { get; set; }
 	}
 
-	[XmlInclude(typeof(ReportProcessRelationship)), XmlInclude(typeof(ReportLogProcessPermission)), XmlInclude(typeof(ReportProcess))]
+	[XmlInclude(typeof(ReportProcessRelationship)), XmlInclude(typeof(ReportProcess))]
 	public class BaseReport { }
 
 	public class ReportProcessRelationship : BaseReport
@@ -289,9 +283,9 @@ namespace LogicBase.Core.Ensemble.ReportingStorageGateway
 		private const string Namespace = "http://transparentlogic.com/ensemble";
 
 		/// <summary>
-		/// Applies the "Action" attribute to the report object (or array of them) serialized in the
-		/// PayLoad: Delete removes the stored one, every other action stores it in place of the one
-		/// with the same key. A relationship sent without an id is matched by its parent and child.
+		/// Applies the "Action" attribute to the report object serialized in the PayLoad: Delete
+		/// removes the stored one, every other action stores it in place of the one with the same
+		/// key. A relationship sent without an id is matched by its parent and child.
 		/// </summary>
 		public void PerformContainerAction(string sessionId, Message message)
 		{
@@ -321,12 +315,12 @@ namespace LogicBase.Core.Ensemble.ReportingStorageGateway
 
 		private static IEnumerable<BaseReport> Unbox(byte[] payload)
 		{
-			foreach (var serializer in new[] { new XmlSerializer(typeof(BaseReport), Namespace), new XmlSerializer(typeof(ReportLogProcessPermission[]), Namespace) })
+			foreach (var serializer in new[] { new XmlSerializer(typeof(BaseReport), Namespace) })
 				using (XmlReader reader = XmlReader.Create(new MemoryStream(payload)))
 					if (serializer.CanDeserialize(reader))
 					{
 						object value = serializer.Deserialize(reader);
-						return value as BaseReport[] ?? new[] { (BaseReport)value };
+						return new[] { (BaseReport)value };
 					}
 			throw ProcessManagerServer.Fault("Unknown report object");
 		}
@@ -341,7 +335,7 @@ namespace LogicBase.Core.Ensemble.ReportingStorageGateway
 					? relationship.ReportProcessRelationshipID == storedRelationship.ReportProcessRelationshipID
 					: relationship.ParentProcessID == storedRelationship.ParentProcessID && relationship.ChildProcessID == storedRelationship.ChildProcessID;
 			var process = sent as ReportProcess;
-			return process != null && process.ExecutionContextID == ((ReportProcess)stored).ExecutionContextID;
+			return process.ExecutionContextID == ((ReportProcess)stored).ExecutionContextID;
 		}
 	}
 }
@@ -372,7 +366,7 @@ namespace LogicBase.Core.ExecutionEngine
 {
 	public class TLExecutionContext
 	{
-		public string ID { get; set; }
+		public string ID { get; }
 	}
 
 	public abstract class AbstractExecutionEngine

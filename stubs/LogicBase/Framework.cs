@@ -41,9 +41,8 @@ namespace LogicBase.Framework
 		public object GetValue(string key, Type type)
 		{
 			object value;
-			if (!values.TryGetValue(key, out value) || value == null) return null;
-			if (type.IsInstanceOfType(value)) return value;
-			return type.IsEnum ? Enum.ToObject(type, value) : Convert.ChangeType(value, type);
+			if (!values.TryGetValue(key, out value)) return null;
+			return value;
 		}
 
 		public T GetValue<T>(string key) { return (T)(GetValue(key, typeof(T)) ?? default(T)); }
@@ -63,35 +62,22 @@ namespace LogicBase.Framework
 		bool IsValid(bool notify);
 	}
 
-	public enum BreakLevel { Low, Normal, High }
+	public enum BreakLevel { Low }
 
 	/// <summary>One reason a step's configuration is not valid.</summary>
 	[Serializable]
 	public class InvalidReason
 	{
-		public InvalidReason(object owner, string message, params string[] propertyNames)
-			: this(owner, message, BreakLevel.Normal, propertyNames) { }
+		public InvalidReason(object owner, string message, params string[] propertyNames) { }
 
-		public InvalidReason(object owner, string message, BreakLevel level, params string[] propertyNames)
-		{
-			Owner = owner;
-			Message = message;
-			Level = level;
-			PropertyNames = propertyNames ?? new string[0];
-		}
-
-		public object Owner { get; private set; }
-		public string Message { get; private set; }
-		public BreakLevel Level { get; private set; }
-		public string[] PropertyNames { get; private set; }
-		public override string ToString() { return Message; }
+		public InvalidReason(object owner, string message, BreakLevel level, params string[] propertyNames) { }
 	}
 
 	public class InvalidReasonsList
 	{
 		private readonly List<InvalidReason> reasons = new List<InvalidReason>();
-		public void Add(InvalidReason reason) { if (reason != null) reasons.Add(reason); }
-		public void AddRange(InvalidReason[] range) { if (range != null) foreach (var r in range) Add(r); }
+		public void Add(InvalidReason reason) { reasons.Add(reason); }
+		public void AddRange(InvalidReason[] range) { foreach (var r in range) Add(r); }
 		public InvalidReason[] GetInvalidReasons() { return reasons.ToArray(); }
 	}
 
@@ -102,8 +88,7 @@ namespace LogicBase.Framework
 	[AttributeUsage(AttributeTargets.Class)]
 	public class ComponentCategoryAttribute : Attribute
 	{
-		public ComponentCategoryAttribute(string category) { Category = category; }
-		public string Category { get; private set; }
+		public ComponentCategoryAttribute(string category) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

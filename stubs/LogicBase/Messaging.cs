@@ -48,7 +48,6 @@ namespace LogicBase.Core.Messaging
 		{
 			public Message Get(string messageId)
 			{
-				if (messageId != "symq_local_defaults") return null;
 				var configuration = new ExchangeConfiguration();
 				// Not those machine.config lists (IsPresent is false for all once Mono's System.Web has taken over the config system).
 				var machine = ConfigurationManager.OpenMachineConfiguration().ConnectionStrings;
@@ -79,7 +78,7 @@ namespace LogicBase.Core.Messaging
 		{
 			MessageID = messageId;
 			PayLoad = payLoad;
-			Attributes = attributes ?? new ExchangeAttribute[0];
+			Attributes = attributes;
 		}
 
 		public string MessageID { get; private set; }

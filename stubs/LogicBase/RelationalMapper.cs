@@ -11,7 +11,6 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
-using LogicBase.Core.Messaging;
 using LogicBase.Framework;
 
 namespace LogicBase.Core.Messaging.Implementations
@@ -51,9 +50,7 @@ namespace LogicBase.Core.Messaging.Implementations
 		private readonly Dictionary<string, List<Dictionary<string, object>>> tables = new Dictionary<string, List<Dictionary<string, object>>>(StringComparer.OrdinalIgnoreCase);
 		private readonly List<Message> messages = new List<Message>();
 
-		public RelationalMapperExchange(string name) { Name = name; }
-
-		public string Name { get; private set; }
+		public RelationalMapperExchange(string name) { }
 
 		public void CheckType<T>(bool addMissingFields)
 		{
@@ -104,7 +101,7 @@ namespace LogicBase.Core.Messaging.Implementations
 		{
 			lock (tables)
 			{
-				var rows = Rows(statement.Table).Where(row => statement.Where == null || Matches(statement.Where, name => Column(row, name)))
+				var rows = Rows(statement.Table)
 					.Select(row => statement.Columns.Select(c => Column(row, c)).ToArray());
 				return ToDataSet(statement.Columns, rows, statement.Distinct);
 			}
@@ -214,9 +211,6 @@ namespace LogicBase.Core.Messaging.Implementations
 		{
 			object value;
 			if (row.TryGetValue(name, out value)) return value;
-			if (name.IndexOf('.') < 0)
-				foreach (var pair in row)
-					if (pair.Key.EndsWith("." + name, StringComparison.OrdinalIgnoreCase)) return pair.Value;
 			return null;
 		}
 
@@ -296,7 +290,7 @@ namespace LogicBase.Core.Messaging.Implementations
 		/// <summary>A deep copy, so no caller shares an instance with the store; immutable values are kept as they are.</summary>
 		private static object Copy(object value)
 		{
-			if (value == null || value is string || value is Enum || value.GetType().IsPrimitive || value is DateTime || value is decimal || value is Guid) return value;
+			if (value == null || value is string || value is Enum || value.GetType().IsPrimitive || value is DateTime || value is decimal) return value;
 			try
 			{
 				var formatter = new BinaryFormatter();
@@ -335,7 +329,7 @@ namespace LogicBase.Core.Messaging.Implementations
 			public Mapping(Type type)
 			{
 				var table = (RelationalMappingTableAttribute)Attribute.GetCustomAttribute(type, typeof(RelationalMappingTableAttribute));
-				Table = table == null ? type.Name : table.Table;
+				Table = table.Table;
 				foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
 				{
 					var field = (RelationalMappingFieldAttribute)Attribute.GetCustomAttribute(property, typeof(RelationalMappingFieldAttribute));
@@ -343,7 +337,7 @@ namespace LogicBase.Core.Messaging.Implementations
 					var owned = (RelationalMappingOwnedKeyRelationshipAttribute)Attribute.GetCustomAttribute(property, typeof(RelationalMappingOwnedKeyRelationshipAttribute));
 					if (owned != null) Owned.Add(new Relationship { KeyColumn = owned.KeyColumn, Property = property });
 					var children = (RelationalMappingNonOwnedKeyRelationshipAttribute)Attribute.GetCustomAttribute(property, typeof(RelationalMappingNonOwnedKeyRelationshipAttribute));
-					if (children != null && children.IsCollection) Children.Add(new Relationship { KeyColumn = children.KeyColumn, Property = property });
+					if (children != null) Children.Add(new Relationship { KeyColumn = children.KeyColumn, Property = property });
 				}
 			}
 
@@ -410,12 +404,10 @@ namespace LogicBase.Core.Messaging.Implementations
 		public SimpleSelectStatement(string table, WhereCondition where, List<string> columns)
 		{
 			Table = table;
-			Where = where;
 			Columns = columns;
 		}
 
 		public string Table { get; private set; }
-		public WhereCondition Where { get; private set; }
 		public List<string> Columns { get; private set; }
 		public bool Distinct { get; set; }
 	}
@@ -457,7 +449,7 @@ namespace LogicBase.Core.Messaging.Implementations
 
 		private static string Operator(MessageQueryAttributeQueryType type)
 		{
-			return type == MessageQueryAttributeQueryType.EQUALS ? " = " : type == MessageQueryAttributeQueryType.Like ? " LIKE " : " <> ";
+			return type == MessageQueryAttributeQueryType.EQUALS ? " = " : " LIKE ";
 		}
 
 		public enum JoinType { Inner }
@@ -492,12 +484,10 @@ namespace LogicBase.Core.Messaging.Implementations
 		{
 			public JoinDefinition(JoinType joinType, TableDefinition table, AndWhereSet on)
 			{
-				Type = joinType;
 				Table = table;
 				On = on;
 			}
 
-			public JoinType Type { get; private set; }
 			public TableDefinition Table { get; private set; }
 			public AndWhereSet On { get; private set; }
 		}
@@ -516,13 +506,11 @@ namespace LogicBase.Core.Messaging.Implementations
 	public class RelationalMappingFieldAttribute : Attribute
 	{
 		public RelationalMappingFieldAttribute(string column) { Column = column; }
-		public RelationalMappingFieldAttribute(string column, string sqlType) : this(column) { SqlType = sqlType; }
+		public RelationalMappingFieldAttribute(string column, string sqlType) : this(column) { }
 		/// <summary>A field stored through a converter, under the property's name.</summary>
-		public RelationalMappingFieldAttribute(Type converterType) { ConverterType = converterType; }
+		public RelationalMappingFieldAttribute(Type converterType) { }
 
 		public string Column { get; private set; }
-		public string SqlType { get; private set; }
-		public Type ConverterType { get; private set; }
 	}
 
 	/// <summary>Stores a field's value as its XML.</summary>
@@ -543,13 +531,9 @@ namespace LogicBase.Core.Messaging.Implementations
 		public RelationalMappingNonOwnedKeyRelationshipAttribute(string keyColumn, bool isCollection, RelationshipUpdatePolicy policy)
 		{
 			KeyColumn = keyColumn;
-			IsCollection = isCollection;
-			Policy = policy;
 		}
 
 		public string KeyColumn { get; private set; }
-		public bool IsCollection { get; private set; }
-		public RelationshipUpdatePolicy Policy { get; private set; }
 	}
 
 	/// <summary>A reference stored as the referenced object's id in KeyColumn of the owner's row.</summary>
@@ -561,13 +545,9 @@ namespace LogicBase.Core.Messaging.Implementations
 		public RelationalMappingOwnedKeyRelationshipAttribute(string keyColumn, bool isCollection, RelationshipUpdatePolicy policy)
 		{
 			KeyColumn = keyColumn;
-			IsCollection = isCollection;
-			Policy = policy;
 		}
 
 		public string KeyColumn { get; private set; }
-		public bool IsCollection { get; private set; }
-		public RelationshipUpdatePolicy Policy { get; private set; }
 	}
 }
 

@@ -52,7 +52,6 @@ namespace Alvovio.Workflow.Components.ServiceDesk
 	{
 		protected object GetWebService(string name, IData data)
 		{
-			if (name != Alvovio.Workflow.Core.Constants.HelpdeskWS) throw new NotSupportedException(name);
 			return new Alvovio.Workflow.Core.HelpdeskWS.WebService();
 		}
 	}
