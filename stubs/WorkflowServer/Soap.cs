@@ -77,8 +77,7 @@ namespace WorkflowServer
         /// </summary>
         public XElement? Parameter(string[] names, int index)
         {
-            XElement? named = Parameter(names[index]);
-            return named;
+            return Parameter(names[index]);
         }
 
         public static bool IsNil(XElement? e) =>
