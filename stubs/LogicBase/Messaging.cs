@@ -37,7 +37,7 @@ namespace LogicBase.Core.Messaging
 				if (name == SymQConstants.Q_CONFIG)
 					exchange = new ConfigurationExchange();
 				else if (ConfigurationManager.ConnectionStrings[name] != null)
-					exchange = new RelationalMapperExchange(name);
+					exchange = new RelationalMapperExchange();
 				if (exchange != null) exchanges[name] = exchange;
 				return exchange;
 			}

@@ -50,8 +50,6 @@ namespace LogicBase.Core.Messaging.Implementations
 		private readonly Dictionary<string, List<Dictionary<string, object>>> tables = new Dictionary<string, List<Dictionary<string, object>>>(StringComparer.OrdinalIgnoreCase);
 		private readonly List<Message> messages = new List<Message>();
 
-		public RelationalMapperExchange(string name) { }
-
 		public void CheckType<T>(bool addMissingFields)
 		{
 			lock (tables) Rows(MappingOf(typeof(T)).Table);

@@ -84,8 +84,6 @@ namespace WorkflowServer
         public const string CallbackNamespace = "http://tempuri.org/";
 
         // Parameter element names, in the order the proxies declare them.
-        private static readonly string[] CabVoteParameters = { "vote" };
-        private static readonly string[] TicketEditedParameters = { "sessionId" };
         private static readonly string[] Hd6Parameters =
             { "MigratedTicket", "NSAddress", "NSUseHTTPS", "NSUserName", "NSPassword", "NSDomain", "CloseCodes" };
 
@@ -109,7 +107,7 @@ namespace WorkflowServer
             {
                 ["InvokeOnCabVoteCastRuleset"] = r =>
                 {
-                    XElement? vote = r.Parameter(CabVoteParameters, 0);
+                    XElement? vote = r.Parameter("vote");
                     var call = new RecordedCall(name, r.OperationName, r.SoapAction, r.OperationNamespace);
                     if (SoapRequest.IsNil(vote)) call.Parameters.Add(new KeyValuePair<string, string?>("vote", null));
                     else call.Elements.Add(SoapRequest.Detach(vote!));
@@ -131,7 +129,7 @@ namespace WorkflowServer
             {
                 ["InvokeOnTicketEditedRuleset"] = r =>
                 {
-                    string? sessionId = SoapRequest.Text(r.Parameter(TicketEditedParameters, 0));
+                    string? sessionId = SoapRequest.Text(r.Parameter("sessionId"));
                     var call = new RecordedCall(name, r.OperationName, r.SoapAction, r.OperationNamespace);
                     call.Parameters.Add(new KeyValuePair<string, string?>("sessionId", sessionId));
                     store.RecordRulesetCall(call, ("sessionId", sessionId));
@@ -149,18 +147,16 @@ namespace WorkflowServer
         private static void AddSubmitOperations(Dictionary<string, Func<SoapRequest, XNode[]>> ops, WorkflowStore store,
             string name, string ns, string submit, string ticketParameter, string kind, string prefix)
         {
-            string[] parameters = { ticketParameter };
-            string[] withIdParameters = { "workflowTrackingID", ticketParameter };
             ops[submit + "AndReturnPID"] = r =>
             {
-                XElement? ticket = r.Parameter(parameters, 0);
+                XElement? ticket = r.Parameter(ticketParameter);
                 WorkflowProcess p = store.Start(name, kind, prefix, null, r.OperationName, SoapRequest.IsNil(ticket) ? null : ticket);
                 return new XNode[] { SoapWriter.TrackingResult(ns, r.OperationName, p.TrackingId, p.ProcessId) };
             };
             ops[submit + "WithWorkflowTrackingID"] = r =>
             {
-                string? trackingId = SoapRequest.Text(r.Parameter(withIdParameters, 0));
-                XElement? ticket = r.Parameter(withIdParameters, 1);
+                string? trackingId = SoapRequest.Text(r.Parameter("workflowTrackingID"));
+                XElement? ticket = r.Parameter(ticketParameter);
                 WorkflowProcess p = store.Start(name, kind, prefix, trackingId, r.OperationName, SoapRequest.IsNil(ticket) ? null : ticket);
                 return new XNode[] { SoapWriter.StringResult(ns, r.OperationName, p.TrackingId) };
             };
@@ -174,9 +170,9 @@ namespace WorkflowServer
             {
                 ["SubmitHd6MigrationTicket"] = r =>
                 {
-                    XElement? ticket = r.Parameter(Hd6Parameters, 0);
+                    XElement? ticket = r.Parameter(Hd6Parameters[0]);
                     var parameters = Hd6Parameters
-                        .Select((p, i) => new KeyValuePair<string, string?>(p, SoapRequest.Text(r.Parameter(Hd6Parameters, i))))
+                        .Select(p => new KeyValuePair<string, string?>(p, SoapRequest.Text(r.Parameter(p))))
                         .Skip(1)
                         .ToList();
                     WorkflowProcess p = store.Start(name, "hd6migration", "HD6", null, r.OperationName,

@@ -66,19 +66,12 @@ namespace WorkflowServer
             return v;
         }
 
-        /// <summary>The child element of the operation with this local name (any namespace, case-sensitive as XmlSerializer is).</summary>
+        /// <summary>
+        /// The child element of the operation with this local name (any namespace, case-sensitive as
+        /// XmlSerializer is); null when absent, as XmlSerializer leaves out a null parameter that is not nillable.
+        /// </summary>
         public XElement? Parameter(string name) =>
             Operation.Elements().FirstOrDefault(e => e.Name.LocalName == name);
-
-        /// <summary>
-        /// Parameter number <paramref name="index"/> of an operation whose parameters are named
-        /// <paramref name="names"/>, looked up by name. (XmlSerializer leaves out a null
-        /// parameter that is not nillable.)
-        /// </summary>
-        public XElement? Parameter(string[] names, int index)
-        {
-            return Parameter(names[index]);
-        }
 
         public static bool IsNil(XElement? e) =>
             e == null || string.Equals((string?)e.Attribute(Xsi + "nil"), "true", StringComparison.Ordinal);
