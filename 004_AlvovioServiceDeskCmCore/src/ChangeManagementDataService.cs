@@ -355,12 +355,10 @@ namespace Alvovio.ServiceDesk.Cm.Core
         public void CreateOrUpdateChangePlanTemplate(ChangePlanTemplate template)
         {
             // Ensure the given name is unique
-            if(string.IsNullOrEmpty(template.PrimaryKeyID))
+            ChangePlanTemplate sameName = GetChangePlanTemplateByName(template.TemplateName);
+            if(sameName != null && sameName.PrimaryKeyID != template.PrimaryKeyID)
             {
-                if(GetChangePlanTemplateByName(template.TemplateName) != null)
-                {
-                    throw new Exception(string.Format("Cannot add template. A template with the name [{0}] already exists.", template.TemplateName));
-                }
+                throw new Exception(string.Format("Cannot add template. A template with the name [{0}] already exists.", template.TemplateName));
             }
             
             _mq.SaveObject(template);
@@ -460,7 +458,7 @@ namespace Alvovio.ServiceDesk.Cm.Core
         /// <summary>
         /// Precedence is Completed, then Assigned, then NotProvided or Provided. Completed is never
         /// downgraded. For example, a Provided plan with an assignee becomes Assigned. With no
-        /// assignee and empty details it becomes NotProvided.
+        /// assignee and empty or whitespace-only details it becomes NotProvided.
         /// </summary>
         private static PlanElementStatus GetUpdatedPlanStatus(PlanElementStatus currentStatus, string assignedTo, string planDetails)
         {
@@ -469,7 +467,7 @@ namespace Alvovio.ServiceDesk.Cm.Core
                 return PlanElementStatus.Completed;
             else if (!string.IsNullOrEmpty(assignedTo))
                 return PlanElementStatus.Assigned;
-            else if (string.IsNullOrEmpty(planDetails))
+            else if (string.IsNullOrWhiteSpace(planDetails))
                 return PlanElementStatus.NotProvided;
             else
                 return PlanElementStatus.Provided;

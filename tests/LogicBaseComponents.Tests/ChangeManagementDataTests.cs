@@ -46,6 +46,8 @@ namespace LogicBaseComponents.Tests
 			Assert.Equal("By id", found.RequestTitle);
 			Assert.NotSame(ticket, found);
 			Assert.Null(Host.Run(new GetChangeTicketByIdComponent { ChangeRequestId = Orm.Text("missing") })["ChangeRequestObject"]);
+			// The designer asks through the base class for the variables the step declares.
+			Assert.Single(((LogicBase.Components.Ensemble.AbstractSinglePathEnsembleComponent)new GetChangeTicketByIdComponent()).GetAddedData());
 		}
 
 		[Fact]

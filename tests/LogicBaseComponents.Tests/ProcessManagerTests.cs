@@ -231,6 +231,7 @@ namespace LogicBaseComponents.Tests
 			// TranslateServerTimeToUserTimeComponent calls GetServerDateTime (user time to server time).
 			var data = Host.Run(LoggedIn(new TranslateServerTimeToUserTimeComponent { UserId = Value("anna"), UserTime = Value(new DateTime(2024, 1, 15, 10, 0, 0)), ServerTimeVariable = "server" }));
 			Assert.Equal(new DateTime(2024, 1, 15, 9, 0, 0), data["server"]);
+			Assert.Single(((AbstractSinglePathEnsembleComponent)new TranslateServerTimeToUserTimeComponent()).GetAddedData());
 		}
 
 		[Fact]
@@ -238,6 +239,7 @@ namespace LogicBaseComponents.Tests
 		{
 			var data = Host.Run(LoggedIn(new TranslateUserTimetoServerTimeComponent { UserId = Value("ben"), ServerTime = Value(new DateTime(2024, 7, 15, 12, 0, 0)), UserTimeVariable = "user" }));
 			Assert.Equal(new DateTime(2024, 7, 15, 8, 0, 0), data["user"]);
+			Assert.Single(((AbstractSinglePathEnsembleComponent)new TranslateUserTimetoServerTimeComponent()).GetAddedData());
 		}
 
 		[Fact]

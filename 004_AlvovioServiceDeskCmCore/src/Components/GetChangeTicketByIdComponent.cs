@@ -49,12 +49,12 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
         }
 
         /// <summary>
-        /// Unlike the sibling components, this does not merge base.GetAddedData(), so it declares
-        /// only the ticket variable.
+        /// Like the sibling components, this keeps the base class's added data and appends the
+        /// ticket variable.
         /// </summary>
-        public DataDefinition[] GetAddedData()
+        public override DataDefinition[] GetAddedData()
         {
-            return new DataDefinition[] { new DataDefinition(ChangeRequestVariable, typeof(ChangeTicket)) };
+            return new System.Collections.Generic.List<DataDefinition>(base.GetAddedData()) { new DataDefinition(ChangeRequestVariable, typeof(ChangeTicket)) }.ToArray();
         }
 
         /// <summary>

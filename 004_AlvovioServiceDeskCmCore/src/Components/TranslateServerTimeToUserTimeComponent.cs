@@ -122,10 +122,10 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
 
         #region ISinglePathAdds
 
-        public DataDefinition[] GetAddedData()
+        public override DataDefinition[] GetAddedData()
         {
             // This must declare the same name and type that DoRun writes.
-            return new[] { new DataDefinition(ServerTimeVariable, typeof(DateTime)) };
+            return new System.Collections.Generic.List<DataDefinition>(base.GetAddedData()) { new DataDefinition(ServerTimeVariable, typeof(DateTime)) }.ToArray();
         }
 
         #endregion

@@ -123,11 +123,11 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
 
         #region ISinglePathAdds
 
-        public DataDefinition[] GetAddedData()
+        public override DataDefinition[] GetAddedData()
         {
             // The declared type must stay DateTime to match what DoRun stores, because later steps
             // bind to it.
-            return new[] { new DataDefinition(UserTimeVariable, typeof(DateTime)) };
+            return new System.Collections.Generic.List<DataDefinition>(base.GetAddedData()) { new DataDefinition(UserTimeVariable, typeof(DateTime)) }.ToArray();
         }
 
         #endregion
