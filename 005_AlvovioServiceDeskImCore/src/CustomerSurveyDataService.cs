@@ -21,14 +21,14 @@ namespace Alvovio.ServiceDesk.Im.Core
             get { return _exchangeName; }
             set
             {
-                _exchangeName = value;
-
                 try
                 {
-                    _mq = (RelationalMapperExchange)MessageExchangeFactory.GetExchange(value);
+                    RelationalMapperExchange mq = (RelationalMapperExchange)MessageExchangeFactory.GetExchange(value);
 
-                    if (_mq == null)
+                    if (mq == null)
                         throw new ArgumentException("The Message Exchange Factory failed to fetch an exchange by the given name", value);
+                    _mq = mq;
+                    _exchangeName = value;
                 }
                 catch (Exception e)
                 {

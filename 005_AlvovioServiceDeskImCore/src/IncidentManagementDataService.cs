@@ -374,9 +374,9 @@ namespace Alvovio.ServiceDesk.Im.Core
 
         public IncidentTicket[] SearchIncidentsAdvanced(string searchText, bool searchTitle, bool searchDescription, bool searchResolution, bool assignedToMe, string contactsInclude, string location, string department, string referencesInclude, string status, string incidentType, string currentQueueName, string classificationIncludesText)
         {
-            // Every join below is inner. A ticket is only returned when it has matching rows in
-            // the contact and reference tables, and the contact reference also matches a user, a
-            // group, an organization unit and a permission.
+            // The contact and reference joins are inner, so a ticket is only returned when it has
+            // matching rows in both tables. A contact reference names one user, group,
+            // organization unit or permission, so those four joins are left outer.
             JoinSelectStatement.TableDefinition mainTable = new JoinSelectStatement.TableDefinition("ImIncidentTicket", "it");
             mainTable.Fields.Add(new JoinSelectStatement.FieldDefinition("SessionId", "SessionId"));
             var query = new JoinSelectStatement(mainTable);
@@ -391,19 +391,19 @@ namespace Alvovio.ServiceDesk.Im.Core
 
             //Join user
             var joinUser = new JoinSelectStatement.TableDefinition("[User]", "usr");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.Inner, joinUser, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "usr.UserID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinUser, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "usr.UserID", MessageQueryAttributeQueryType.Equual))));
 
             //Join group
             var joinGroup = new JoinSelectStatement.TableDefinition("[Group]", "grp");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.Inner, joinGroup, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "grp.GroupID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinGroup, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "grp.GroupID", MessageQueryAttributeQueryType.Equual))));
 
             //Join organization
             var joinOrganization = new JoinSelectStatement.TableDefinition("OrganizationUnit", "org");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.Inner, joinOrganization, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "org.OrganizationUnitID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinOrganization, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "org.OrganizationUnitID", MessageQueryAttributeQueryType.Equual))));
 
             //Join permission
             var joinPermission = new JoinSelectStatement.TableDefinition("Permission", "per");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.Inner, joinPermission, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "per.PermissionID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinPermission, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "per.PermissionID", MessageQueryAttributeQueryType.Equual))));
 
             var textSearchFields = new OrWhereSet();
             if (searchTitle)

@@ -105,7 +105,7 @@ namespace LogicBase.Core.Messaging.Implementations
 			}
 		}
 
-		/// <summary>Inner joins over the stored tables; columns are named alias.column in conditions.</summary>
+		/// <summary>Inner and left outer joins over the stored tables; columns are named alias.column in conditions.</summary>
 		public DataSet RunQuery(JoinSelectStatement statement)
 		{
 			lock (tables)
@@ -113,8 +113,13 @@ namespace LogicBase.Core.Messaging.Implementations
 				var joined = Rows(TableName(statement.MainTable.Table)).Select(row => Qualify(statement.MainTable.Alias, row, null)).ToList();
 				foreach (var join in statement.JoinList)
 				{
-					joined = joined.SelectMany(left => Rows(TableName(join.Table.Table)).Select(row => Qualify(join.Table.Alias, row, left)))
-						.Where(row => Matches(join.On, name => Column(row, name))).ToList();
+					joined = joined.SelectMany(left =>
+					{
+						var matched = Rows(TableName(join.Table.Table)).Select(row => Qualify(join.Table.Alias, row, left))
+							.Where(row => Matches(join.On, name => Column(row, name))).ToList();
+						// A left outer join keeps a row that nothing matches, with the joined table's columns null.
+						return matched.Count == 0 && join.JoinType == JoinSelectStatement.JoinType.LeftOuter ? new List<Dictionary<string, object>> { left } : matched;
+					}).ToList();
 				}
 				var tableDefinitions = new[] { statement.MainTable }.Concat(statement.JoinList.Select(j => j.Table)).ToList();
 				var fields = tableDefinitions.SelectMany(t => t.Fields.Select(f => new { Name = t.Alias + "." + f.Column, f.Alias })).ToList();
@@ -429,7 +434,7 @@ namespace LogicBase.Core.Messaging.Implementations
 			string sql = "SELECT " + string.Join(", ", MainTable.Fields.Select(f => MainTable.Alias + "." + f.Column + " AS " + f.Alias))
 				+ " FROM " + MainTable.Table + " " + MainTable.Alias;
 			foreach (var join in JoinList)
-				sql += " INNER JOIN " + join.Table.Table + " " + join.Table.Alias + " ON " + Sql(join.On);
+				sql += (join.JoinType == JoinType.LeftOuter ? " LEFT OUTER JOIN " : " INNER JOIN ") + join.Table.Table + " " + join.Table.Alias + " ON " + Sql(join.On);
 			return WhereConditions.WhereConditions.Count == 0 ? sql : sql + " WHERE " + Sql(WhereConditions);
 		}
 
@@ -450,7 +455,7 @@ namespace LogicBase.Core.Messaging.Implementations
 			return type == MessageQueryAttributeQueryType.EQUALS ? " = " : " LIKE ";
 		}
 
-		public enum JoinType { Inner }
+		public enum JoinType { Inner, LeftOuter }
 
 		public class TableDefinition
 		{
@@ -482,10 +487,12 @@ namespace LogicBase.Core.Messaging.Implementations
 		{
 			public JoinDefinition(JoinType joinType, TableDefinition table, AndWhereSet on)
 			{
+				JoinType = joinType;
 				Table = table;
 				On = on;
 			}
 
+			public JoinType JoinType { get; private set; }
 			public TableDefinition Table { get; private set; }
 			public AndWhereSet On { get; private set; }
 		}

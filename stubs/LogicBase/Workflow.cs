@@ -22,10 +22,6 @@ namespace Alvovio.Workflow.Core
 		/// <summary>Name of the HD6 help-desk web service.</summary>
 		public const string HelpdeskWS = "HelpdeskWS";
 	}
-
-	/// <summary>An HD6 work item.</summary>
-	[Serializable]
-	public class WorkItemDataType { }
 }
 
 namespace Alvovio.Workflow.Core.HelpdeskWS

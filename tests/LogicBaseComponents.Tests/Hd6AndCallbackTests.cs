@@ -16,7 +16,7 @@ namespace LogicBaseComponents.Tests
 
 		private static VariableOrValueDataType Value(string value) { return new VariableOrValueDataType(typeof(string), (object)value); }
 
-		/// <summary>A ticket number no other test uses, with the given comments as versions 1, 2, ... of its work items.</summary>
+		/// <summary>A ticket number no other test uses, with the given comments (null for none) as versions 1, 2, ... of its work items.</summary>
 		private static string Ticket(params string[] comments)
 		{
 			int number = new Random().Next(1000000, int.MaxValue);
@@ -27,7 +27,7 @@ namespace LogicBaseComponents.Tests
 				{
 					var insert = new SqlCommand("insert into workitem (number, comment, version) values (@number, @comment, @version)", connection);
 					insert.Parameters.AddWithValue("@number", number);
-					insert.Parameters.AddWithValue("@comment", comments[i]);
+					insert.Parameters.AddWithValue("@comment", (object)comments[i] ?? DBNull.Value);
 					insert.Parameters.AddWithValue("@version", i + 1);
 					insert.ExecuteNonQuery();
 				}
@@ -46,6 +46,8 @@ namespace LogicBaseComponents.Tests
 		public void GetHd6TicketHistoryJoinsTheCommentsNewestFirstWithTheDelimiter()
 		{
 			Assert.Equal("third;second;first;", History(Ticket("first", "second", "third"), ";"));
+			// A version without a comment is skipped.
+			Assert.Equal("second;first;", History(Ticket("first", null, "second"), ";"));
 		}
 
 		[Fact]
@@ -58,6 +60,12 @@ namespace LogicBaseComponents.Tests
 		public void GetHd6TicketHistoryOfATicketWithNoWorkItemsIsEmpty()
 		{
 			Assert.Equal("", History(Ticket(), ";"));
+		}
+
+		[Fact]
+		public void GetHd6TicketHistoryOfANonNumericTicketIsAnEmptyString()
+		{
+			Assert.Equal("", History("not a number", ";"));
 		}
 
 		[Fact]
@@ -89,13 +97,13 @@ namespace LogicBaseComponents.Tests
 		}
 
 		/// <summary>Runs the callback step for a fresh incident id and returns the call the callback service recorded for it.</summary>
-		private static XElement Callback(RemediationCompletedCallbackComponent step, string incidentParameter)
+		private static XElement Callback(RemediationCompletedCallbackComponent step, string incidentParameter, string externalRefId = "EXT-7")
 		{
 			string incident = Guid.NewGuid().ToString();
 			step.UrlOfCallbackService = Value(WorkflowServer + "/RemediationCallback/Callback.asmx");
 			step.IncidentIDParameterValue = Value(incident);
 			step.CloseCodeParameterValue = Value("Resolved");
-			step.ExternalRefIdParameterValue = Value("EXT-7");
+			if (externalRefId != null) step.ExternalRefIdParameterValue = Value(externalRefId);
 			Host.Run(step);
 			return XDocument.Load(WorkflowServer + "/state?service=RemediationCallback").Descendants("call")
 				.Single(c => c.Elements("parameter").Any(p => (string)p.Attribute("name") == incidentParameter && p.Value == incident));
@@ -113,6 +121,8 @@ namespace LogicBaseComponents.Tests
 			Assert.Equal("IncidentClosed", (string)call.Attribute("operation"));
 			Assert.Equal("http://tempuri.org/IncidentClosed", (string)call.Attribute("soapAction"));
 			Assert.Equal(new[] { "close=Resolved", "refid=EXT-7" }, Parameters(call));
+			// A parameter value left unset is sent empty.
+			Assert.Equal(new[] { "close=Resolved", "refid=" }, Parameters(Callback(new RemediationCompletedCallbackComponent(), "incid", null)));
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Alvovio.ServiceDesk.Im.Core;
 using Alvovio.ServiceDesk.Im.Core.Components;
 using Alvovio.ServiceDesk.Im.Core.DataTypes;
 using LogicBase.Core.Messaging.Implementations;
@@ -31,6 +32,8 @@ namespace LogicBaseComponents.Tests
 			var ticket = SavedTicket(new IncidentTicket { IncidentName = "By id" });
 			var data = Host.Run(new GetIncidentTicketById { IncidentRequestId = Orm.Text(ticket.PrimaryKeyID) });
 			Assert.Equal("By id", ((IncidentTicket)data["IncidentRequestObject"]).IncidentName);
+			// The designer asks through the base class for the variables the step declares.
+			Assert.Single(((LogicBase.Components.Ensemble.AbstractSinglePathEnsembleComponent)new GetIncidentTicketById()).GetAddedData());
 		}
 
 		[Fact]
@@ -55,6 +58,31 @@ namespace LogicBaseComponents.Tests
 			Assert.Equal(new[] { "Open", "Open", "Open" }, all.Select(t => t.TicketStatus));
 		}
 
+		[RelationalMappingTable("ReportProcessContact")]
+		public class Contact : AbstractRelationalMappingObject
+		{
+			[RelationalMappingField("SessionID")] public string SessionID { get; set; }
+			[RelationalMappingField("ReferenceID")] public string ReferenceID { get; set; }
+		}
+
+		[RelationalMappingTable("ReportProcessReference")]
+		public class Reference : AbstractRelationalMappingObject
+		{
+			[RelationalMappingField("SessionID")] public string SessionID { get; set; }
+		}
+
+		[Fact]
+		public void SearchIncidentsAdvancedFindsATicketWhoseContactIsAUser()
+		{
+			var token = Orm.Unique("advanced");
+			var ticket = SavedTicket(new IncidentTicket { SessionId = Orm.Unique("s"), IncidentName = "disk " + token });
+			Orm.Exchange.SaveObject(new Contact { SessionID = ticket.SessionId, ReferenceID = "anna" });
+			Orm.Exchange.SaveObject(new Reference { SessionID = ticket.SessionId });
+
+			var found = new IncidentManagementDataService("local.orm").SearchIncidentsAdvanced(token, true, false, false, false, null, null, null, null, "Any", "Any", "Any", null);
+			Assert.Equal(ticket.SessionId, found.Single().SessionId);
+		}
+
 		[Fact]
 		public void GetAllIncidentGroupingsListsEachGroupingOnce()
 		{
@@ -64,6 +92,7 @@ namespace LogicBaseComponents.Tests
 
 			var groupings = (string[])Host.Run(new GetAllIncidentGroupings { ResultObjectVariable = "groupings" })["groupings"];
 			Assert.Single(groupings, grouping);
+			Assert.Single(((LogicBase.Core.ISinglePathDataAdded)new GetAllIncidentGroupings { ResultObjectVariable = "groupings" }).GetAddedData());
 		}
 
 		[Fact]

@@ -70,14 +70,15 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
 
 
         /// <summary>
-        /// Declares the output as a string collection named by ResultObjectVariable.
+        /// Keeps the outputs declared by the base and adds the output as a string collection named
+        /// by ResultObjectVariable.
         /// </summary>
-        public DataDefinition[] GetAddedData(string path)
+        public override DataDefinition[] GetAddedData()
         {
-            return new DataDefinition[]
+            return new System.Collections.Generic.List<DataDefinition>(base.GetAddedData())
             {
                 new DataDefinition(ResultObjectVariable, typeof(string),true)
-            };
+            }.ToArray();
         }
     }
 }

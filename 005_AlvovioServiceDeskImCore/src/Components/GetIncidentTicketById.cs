@@ -50,15 +50,15 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         }
 
         /// <summary>
-        /// Declares only this component's output; unlike the other incident lookups it does not add
-        /// the base's declared data.
+        /// Like the other incident lookups, keeps the base's declared data and adds this
+        /// component's output.
         /// </summary>
-        public DataDefinition[] GetAddedData()
+        public override DataDefinition[] GetAddedData()
         {
-            return new[]
+            return new System.Collections.Generic.List<DataDefinition>(base.GetAddedData())
             {
                 new DataDefinition(IncidentRequestVariable, typeof (IncidentTicket))
-            };
+            }.ToArray();
         }
 
         /// <summary>

@@ -83,6 +83,9 @@ namespace Alvovio.ServiceDesk.Im.Core.Components {
 
                 foreach (DataTable table in res.Tables) {
                     foreach (DataRow row in table.Rows) {
+                        // A version without a comment adds nothing.
+                        if (row.IsNull("comment"))
+                            continue;
                         // With a delimiter, each comment is followed by it, so the result also
                         // ends with one: comments "a" and "b" with ";" give "a;b;". Without one,
                         // each comment ends with a line break.
@@ -101,7 +104,7 @@ namespace Alvovio.ServiceDesk.Im.Core.Components {
                 if (IsErrorEnabled) {
                     LogError(data, "Exception at Run method with message :" + ex.Message);
                 }
-                data[result] = new WorkItemDataType[0];
+                data[result] = string.Empty;
             }
         }
 
