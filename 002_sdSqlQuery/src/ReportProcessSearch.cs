@@ -447,6 +447,7 @@ namespace sd.SqlQuery
 			IDbCommand cmd=null;
 			IDbTransaction trans = null;
 			Boolean manualTransactionCreated = false;
+			SqlDataReader dataReader = null;
 			// The batch picks its branch on @IncludeDesc = 1, so a false or DBNull flag both take
 			// the ELSE branch, which leaves Description out of the match. A DBNull @SearchCriteria
 			// makes '%' + NULL + '%' NULL under SQL Server's default null concatenation, so no row
@@ -460,9 +461,13 @@ namespace sd.SqlQuery
 
 			
 
-			// REQUIRED with no stored transaction fails here, before any query runs.
+			// REQUIRED with no stored transaction fails here, before any query runs. The command
+			// and a connection created for this call are disposed first.
 			if(trans == null && TransactionConfiguration == TransactionParticipation.REQUIRED)
 			{
+				cmd.Dispose();
+				if (con != ThreadDataHolder.GetInstance()[Constants.CONNECTION_PREFIX + (String) ConnectionString.GetValue(data)])
+					con.Dispose();
 				throw new System.Exception("Transaction is required per the configuration of this component, cannot execute statement because there is no transaction");
 			}
 			manualTransactionCreated = false;
@@ -501,7 +506,7 @@ namespace sd.SqlQuery
 				{
 					base.LogDebug(data,"ExecuteReader query " + cmd.CommandText);
 				}
-				SqlDataReader dataReader = (SqlDataReader) cmd.ExecuteReader();
+				dataReader = (SqlDataReader) cmd.ExecuteReader();
 				// Exactly six columns are expected, matching ReturnedColumn 0 to 5 on sdResult.
 				// Adding a column to either SELECT branch breaks this check.
 				if(dataReader.FieldCount != 6)
@@ -922,6 +927,9 @@ namespace sd.SqlQuery
 			}
 			catch(Exception ex)
 			{
+				// An open reader would block the rollback and every later command on the connection.
+				if (dataReader != null)
+					dataReader.Close();
 				if(trans != null)
 				{
 					if(manualTransactionCreated)
