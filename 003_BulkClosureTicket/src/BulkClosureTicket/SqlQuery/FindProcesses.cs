@@ -452,6 +452,7 @@ namespace BulkClosureTicket.SqlQuery
 			IDbCommand cmd = null;
 			IDbTransaction trans = null;
 			bool ownTransaction = false;
+			SqlDataReader reader = null;
 
 #pragma warning disable RCS1213
 			// The two branches differ only in that the first also matches on rp.Description.
@@ -513,11 +514,17 @@ END"
 				trans = null;
 			else
 				trans = GetTransaction(data);
-			// REQUIRED with no transaction on the thread fails before anything runs. The other
-			// non-NEVER settings fall through and start a transaction of their own below.
+			// REQUIRED with no transaction on the thread fails before anything runs, after disposing
+			// the command and a connection created for this call. The other non-NEVER settings
+			// fall through and start a transaction of their own below.
 			if (trans == null && 
 				TransactionConfiguration == TransactionParticipation.REQUIRED) 
+			{
+				cmd.Dispose();
+				if (con != ThreadDataHolder.GetInstance()[LogicBase.Core.Utilities.Constants.CONNECTION_PREFIX + (string) ConnectionString.GetValue(data)])
+					con.Dispose();
 				throw new System.Exception("Transaction is required per the configuration of this component, cannot execute statement because there is no transaction");
+			}
 			ownTransaction = false;
 			#region query execution
 			try
@@ -556,7 +563,7 @@ END"
 					if (IsDebugEnabled)
 							LogDebug(data, "ExecuteReader query " + cmd.CommandText);
 										
-					SqlDataReader reader = (SqlDataReader) cmd.ExecuteReader();
+					reader = (SqlDataReader) cmd.ExecuteReader();
 					int readerFieldCount = reader.FieldCount;
 					// The SELECT lists six columns: ProcessID, Title, Result, Tasks, Status and
 					// SessionID. Any other count means the query text and this mapping no longer
@@ -925,6 +932,9 @@ END"
 				}
 				catch(Exception e)
 				{
+					// An open reader would block the rollback and every later command on the connection.
+					if (reader != null)
+						reader.Close();
 					if(trans != null)
 					{
 						if(ownTransaction) 

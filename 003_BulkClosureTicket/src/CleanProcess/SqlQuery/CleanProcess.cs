@@ -338,8 +338,11 @@ WHERE  MessageId COLLATE DATABASE_DEFAULT = @SessionID COLLATE DATABASE_DEFAULT
 			} else {
 				sqlTrans = GetTransaction(data);
 			}
-			// Required with no shared transaction fails before any statement is executed.
+			// Required with no shared transaction fails before any statement is executed, after
+			// disposing the command and a connection created for this call.
 			if (sqlTrans == null && TransactionConfiguration == TransactionParticipation.Required) {
+				cmnd.Dispose();
+				if (con != ThreadDataHolder.GetInstance()[Constants.CONNECTION_PREFIX + (string)ConnectionString.GetValue(data)]) con.Dispose();
 				throw new Exception("Transaction is required per the configuration of this component, cannot execute statement because there is no transaction");
 			}
 			isOwnTransaction = false;
