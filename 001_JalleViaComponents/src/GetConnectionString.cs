@@ -44,9 +44,7 @@ namespace JalleVia.Components
 			try
 			{
 				IMessageExchange symqConfigExchange = MessageExchangeFactory.GetExchange(SymQConstants.Q_CONFIG);
-				Message symqConfigMessage = null;
-
-				symqConfigMessage = symqConfigExchange.Get("symq_local_defaults");
+				Message symqConfigMessage = symqConfigExchange.Get("symq_local_defaults");
 				ExchangeConfiguration config = (ExchangeConfiguration)symqConfigMessage.PayLoad;
 
 				// Every entry named "local.orm" is written, so with duplicates the last one wins;
