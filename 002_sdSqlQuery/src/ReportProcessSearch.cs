@@ -378,8 +378,7 @@ namespace sd.SqlQuery
 		private IDbCommand GetCommand(string sql, IData data, System.Collections.Hashtable values, IDbConnection con)
 		{
 			IDbCommand cmd = con.CreateCommand();
-			IDbDataParameter param = null;
-			param = new SqlParameter();
+			IDbDataParameter param = new SqlParameter();
 			param.ParameterName = "@IncludeDesc";
 			param.Direction = ParameterDirection.Input;
 			param.DbType = DbType.Boolean;
@@ -428,18 +427,18 @@ namespace sd.SqlQuery
 		public override void Run(IData data)
 		{
 			System.Collections.Hashtable values = new System.Collections.Hashtable();
-			object IncludeDesc1 = IncludeDesc.GetValue (data);
+			object includeDesc = IncludeDesc.GetValue (data);
 			// A missing input is sent as DBNull rather than null, because a parameter with a null
 			// Value is not sent to the server.
-			if (IncludeDesc1 == null)
+			if (includeDesc == null)
 				values["__IncludeDesc"] = DBNull.Value;
 			else
-				values["__IncludeDesc"] = (Boolean) IncludeDesc1;
-			object SearchCriteria1 = SearchCriteria.GetValue (data);
-			if (SearchCriteria1 == null)
+				values["__IncludeDesc"] = (Boolean) includeDesc;
+			object searchCriteria = SearchCriteria.GetValue (data);
+			if (searchCriteria == null)
 				values["__SearchCriteria"] = DBNull.Value;
 			else
-				values["__SearchCriteria"] = (String) SearchCriteria1;
+				values["__SearchCriteria"] = (String) searchCriteria;
 			IDbConnection con = GetConnection(data);
 			// A reused connection may already be open; opening it again would throw.
 			if (con.State != System.Data.ConnectionState.Open)
