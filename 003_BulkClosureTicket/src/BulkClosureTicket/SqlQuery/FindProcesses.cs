@@ -343,10 +343,8 @@ namespace BulkClosureTicket.SqlQuery
 		private IDbCommand GetCommand(string sql, LogicBase.Core.Data.IData data, Hashtable values, IDbConnection con)
 		{
 			IDbCommand cmd = con.CreateCommand();
-			IDbDataParameter parameter = null;
-
 #pragma warning disable RCS1213
-			parameter = new SqlParameter();
+			IDbDataParameter parameter = new SqlParameter();
 			parameter.ParameterName  = "@Exclusions";
 			parameter.Direction = ParameterDirection.Input;
 			parameter.DbType = System.Data.DbType.String;
@@ -425,7 +423,7 @@ namespace BulkClosureTicket.SqlQuery
 				{
 					throw new ArgumentException("Exclusions must be a comma-separated list of SQL string or numeric literals.");
 				}
-				values["__Exclusions"] = (System.String) __Exclusions;
+				values["__Exclusions"] = __Exclusions;
 			}
 			object __IncludeDesc = IncludeDesc.GetValue( data ); 
 			if(__IncludeDesc == null)
@@ -696,14 +694,13 @@ END"
 					#endregion
 					#region load AddedData
 
-					ArrayList itmFindProcess = new ArrayList();
+					ArrayList tickets = new ArrayList();
 					#region load results
 					while (reader.Read())
 					{
 						if (IsDebugEnabled) 
 							LogDebug(data, "reading in data row");
-						BulkClosureTicket tmpFindProcess0;
-						tmpFindProcess0 = new BulkClosureTicket();
+						BulkClosureTicket ticket = new BulkClosureTicket();
 
 						if (IsDebugEnabled) 
 							LogDebug(data, "Reading column 'ProcessID'");
@@ -716,7 +713,7 @@ END"
 						{
 							try
 							{
-								tmpFindProcess0.ProcessID = (System.String) System.Convert.ChangeType(reader[columnorder0], typeof(System.String));
+								ticket.ProcessID = (System.String) System.Convert.ChangeType(reader[columnorder0], typeof(System.String));
 							}
 							catch (Exception e)
 							{
@@ -727,7 +724,7 @@ END"
 								throw e;
 							}
 							if (IsDebugEnabled)
-								LogDebug(data, "column " +"ProcessID"+ " has type = " + "System.String" + " and value = " +tmpFindProcess0.ProcessID);
+								LogDebug(data, "column " +"ProcessID"+ " has type = " + "System.String" + " and value = " +ticket.ProcessID);
 						}
 						else
 						{
@@ -736,7 +733,7 @@ END"
 						}
 						
 						if (IsDebugEnabled)
-							LogDebug(data, tmpFindProcess0.ToString());
+							LogDebug(data, ticket.ToString());
 
 						if (IsDebugEnabled) 
 							LogDebug(data, "Reading column 'Title'");
@@ -747,7 +744,7 @@ END"
 						{
 							try
 							{
-								tmpFindProcess0.Title = (System.String) System.Convert.ChangeType(reader[columnorder1], typeof(System.String));
+								ticket.Title = (System.String) System.Convert.ChangeType(reader[columnorder1], typeof(System.String));
 							}
 							catch (Exception e)
 							{
@@ -758,7 +755,7 @@ END"
 								throw e;
 							}
 							if (IsDebugEnabled)
-								LogDebug(data, "column " +"Title"+ " has type = " + "System.String" + " and value = " +tmpFindProcess0.Title);
+								LogDebug(data, "column " +"Title"+ " has type = " + "System.String" + " and value = " +ticket.Title);
 						}
 						else
 						{
@@ -767,7 +764,7 @@ END"
 						}
 						
 						if (IsDebugEnabled)
-							LogDebug(data, tmpFindProcess0.ToString());
+							LogDebug(data, ticket.ToString());
 
 						if (IsDebugEnabled) 
 							LogDebug(data, "Reading column 'Result'");
@@ -778,7 +775,7 @@ END"
 						{
 							try
 							{
-								tmpFindProcess0.Result = (System.String) System.Convert.ChangeType(reader[columnorder2], typeof(System.String));
+								ticket.Result = (System.String) System.Convert.ChangeType(reader[columnorder2], typeof(System.String));
 							}
 							catch (Exception e)
 							{
@@ -789,7 +786,7 @@ END"
 								throw e;
 							}
 							if (IsDebugEnabled)
-								LogDebug(data, "column " +"Result"+ " has type = " + "System.String" + " and value = " +tmpFindProcess0.Result);
+								LogDebug(data, "column " +"Result"+ " has type = " + "System.String" + " and value = " +ticket.Result);
 						}
 						else
 						{
@@ -798,7 +795,7 @@ END"
 						}
 						
 						if (IsDebugEnabled)
-							LogDebug(data, tmpFindProcess0.ToString());
+							LogDebug(data, ticket.ToString());
 
 						if (IsDebugEnabled) 
 							LogDebug(data, "Reading column 'Tasks'");
@@ -811,7 +808,7 @@ END"
 							{
 								// COUNT returns int and ISNULL keeps the 0 as int, so this
 								// conversion only sees whole numbers.
-								tmpFindProcess0.Tasks = (System.Int32) System.Convert.ChangeType(reader[columnorder3], typeof(System.Int32));
+								ticket.Tasks = (System.Int32) System.Convert.ChangeType(reader[columnorder3], typeof(System.Int32));
 							}
 							catch (Exception e)
 							{
@@ -822,7 +819,7 @@ END"
 								throw e;
 							}
 							if (IsDebugEnabled)
-								LogDebug(data, "column " +"Tasks"+ " has type = " + "System.Int32" + " and value = " +tmpFindProcess0.Tasks);
+								LogDebug(data, "column " +"Tasks"+ " has type = " + "System.Int32" + " and value = " +ticket.Tasks);
 						}
 						else
 						{
@@ -831,7 +828,7 @@ END"
 						}
 						
 						if (IsDebugEnabled)
-							LogDebug(data, tmpFindProcess0.ToString());
+							LogDebug(data, ticket.ToString());
 
 						if (IsDebugEnabled) 
 							LogDebug(data, "Reading column 'Status'");
@@ -842,7 +839,7 @@ END"
 						{
 							try
 							{
-								tmpFindProcess0.Status = (System.String) System.Convert.ChangeType(reader[columnorder4], typeof(System.String));
+								ticket.Status = (System.String) System.Convert.ChangeType(reader[columnorder4], typeof(System.String));
 							}
 							catch (Exception e)
 							{
@@ -853,7 +850,7 @@ END"
 								throw e;
 							}
 							if (IsDebugEnabled)
-								LogDebug(data, "column " +"Status"+ " has type = " + "System.String" + " and value = " +tmpFindProcess0.Status);
+								LogDebug(data, "column " +"Status"+ " has type = " + "System.String" + " and value = " +ticket.Status);
 						}
 						else
 						{
@@ -862,7 +859,7 @@ END"
 						}
 						
 						if (IsDebugEnabled)
-							LogDebug(data, tmpFindProcess0.ToString());
+							LogDebug(data, ticket.ToString());
 
 						if (IsDebugEnabled) 
 							LogDebug(data, "Reading column 'SessionID'");
@@ -873,7 +870,7 @@ END"
 						{
 							try
 							{
-								tmpFindProcess0.SessionID = (System.String) System.Convert.ChangeType(reader[columnorder5], typeof(System.String));
+								ticket.SessionID = (System.String) System.Convert.ChangeType(reader[columnorder5], typeof(System.String));
 							}
 							catch (Exception e)
 							{
@@ -884,7 +881,7 @@ END"
 								throw e;
 							}
 							if (IsDebugEnabled)
-								LogDebug(data, "column " +"SessionID"+ " has type = " + "System.String" + " and value = " +tmpFindProcess0.SessionID);
+								LogDebug(data, "column " +"SessionID"+ " has type = " + "System.String" + " and value = " +ticket.SessionID);
 						}
 						else
 						{
@@ -893,16 +890,16 @@ END"
 						}
 						
 						if (IsDebugEnabled)
-							LogDebug(data, tmpFindProcess0.ToString());
+							LogDebug(data, ticket.ToString());
 
-						itmFindProcess.Add(tmpFindProcess0);
+						tickets.Add(ticket);
 					}
 					#endregion
 					if (IsDebugEnabled) 
 						LogDebug(data, "done reading in data row");
 					// The result is always an array, which is empty when no row matches, never
 					// null.
-					data[ResultVariableName] = itmFindProcess.ToArray(typeof(BulkClosureTicket));
+					data[ResultVariableName] = tickets.ToArray(typeof(BulkClosureTicket));
 
 					#endregion
 					// The reader is closed before Commit because a transaction cannot be committed

@@ -237,9 +237,7 @@ namespace CleanProcess.SqlQuery {
 		private System.Data.IDbCommand GetCommand(string sql, IData data, Hashtable values, System.Data.IDbConnection con) {
 			System.Data.IDbCommand cmnd = con.CreateCommand();
 			
-			System.Data.IDbDataParameter param = null;
-			
-			param = new System.Data.SqlClient.SqlParameter();
+			System.Data.IDbDataParameter param = new System.Data.SqlClient.SqlParameter();
 			param.ParameterName = "@SessionID";
 			param.Direction = ParameterDirection.Input;
 			param.DbType = DbType.String;
@@ -283,13 +281,13 @@ namespace CleanProcess.SqlQuery {
 		/// </summary>
 		public override void Run(IData data) {
 			Hashtable hashValues = new Hashtable();
-			object val0 = SessionID.GetValue(data);
-			if (val0 == null) {
+			object sessionId = SessionID.GetValue(data);
+			if (sessionId == null) {
 				// A null session id is sent as SQL NULL. Because every filter uses =, a NULL
 				// matches no rows, and nothing is deleted.
 				hashValues["__SessionID"] = DBNull.Value;
 			} else {
-				hashValues["__SessionID"] = ((string)val0);
+				hashValues["__SessionID"] = ((string)sessionId);
 			}
 			
 			System.Data.IDbConnection con = GetConnection(data);
