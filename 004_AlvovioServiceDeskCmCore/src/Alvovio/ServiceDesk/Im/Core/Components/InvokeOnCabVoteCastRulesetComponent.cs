@@ -135,7 +135,7 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
                     securityToken = (ProxySecurityToken)_securityToken.GetValue(data);
                 }
 
-                ChangeManagement wsProxy = (ChangeManagement)ProxyFactory.GetProxy(typeof(ChangeManagement), securityToken as IProxySecurityProvider);
+                ChangeManagement wsProxy = (ChangeManagement)ProxyFactory.GetProxy(typeof(ChangeManagement), securityToken);
                 // URL and timeout are applied per run, so variable-bound values can change between
                 // executions.
                 wsProxy.Url = url;
