@@ -346,10 +346,9 @@ namespace Alvovio.ServiceDesk.Cm.Core
         public IEnumerable<ChangePlanTemplate> ListChangePlanTemplates()
         {
             // Templates are returned sorted by TemplateName.
-            var templates = _mq.GetAllObjects(typeof(ChangePlanTemplate))
+            return _mq.GetAllObjects(typeof(ChangePlanTemplate))
                 .Cast<ChangePlanTemplate>()
                 .OrderBy(t => t.TemplateName).ToArray();
-            return templates;
         }
 
         public void CreateOrUpdateChangePlanTemplate(ChangePlanTemplate template)
