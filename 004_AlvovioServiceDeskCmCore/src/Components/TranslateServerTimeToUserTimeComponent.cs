@@ -111,13 +111,13 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
         {
             // Despite the class name, this calls GetServerDateTime and so turns a user-local time
             // into server time.
-            Userman um = GetProxy<LogicBase.Core.Ensemble.UserMan.Userman>(data);
+            Userman userman = GetProxy<LogicBase.Core.Ensemble.UserMan.Userman>(data);
             // The session comes from GetSessionID(data); the WorkflowTrackingId property is only
             // saved, not used here.
-            DateTime st = um.GetServerDateTime(GetSessionID(data), UserId.GetString(data), UserTime.GetValue<DateTime>(data));
+            DateTime serverTime = userman.GetServerDateTime(GetSessionID(data), UserId.GetString(data), UserTime.GetValue<DateTime>(data));
             // The result is stored under ServerTimeVariable, replacing any existing value of that
             // name.
-            data[ServerTimeVariable] = st;
+            data[ServerTimeVariable] = serverTime;
         }
 
         #region ISinglePathAdds

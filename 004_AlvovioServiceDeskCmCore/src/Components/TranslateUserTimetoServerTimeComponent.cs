@@ -112,13 +112,13 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
         {
             // Userman does the conversion with the user's settings; this class adds no offset
             // arithmetic of its own.
-            Userman um = GetProxy<LogicBase.Core.Ensemble.UserMan.Userman>(data);
+            Userman userman = GetProxy<LogicBase.Core.Ensemble.UserMan.Userman>(data);
             // The session passed is from GetSessionID(data), not from the WorkflowTrackingId
             // property, which this method does not read.
-            DateTime ut = um.GetUserDateTime(GetSessionID(data), UserId.GetString(data), ServerTime.GetValue<DateTime>(data));
+            DateTime userTime = userman.GetUserDateTime(GetSessionID(data), UserId.GetString(data), ServerTime.GetValue<DateTime>(data));
             // The converted value goes under the configured output name, overwriting any existing
             // variable of that name.
-            data[UserTimeVariable] = ut;
+            data[UserTimeVariable] = userTime;
         }
 
         #region ISinglePathAdds
