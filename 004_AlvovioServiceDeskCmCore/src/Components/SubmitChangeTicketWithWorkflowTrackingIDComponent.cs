@@ -247,7 +247,7 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
 				string url = (string)Url.GetValue(data);
 				// Unboxing to int needs a boxed int; a variable holding any other numeric type
 				// throws here.
-				int time = (int)Timeout.GetValue(data);
+				int timeout = (int)Timeout.GetValue(data);
 
 
 
@@ -269,7 +269,7 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
 
 				// Url and Timeout are set on the proxy after it is created and before the call.
 				ws.Url = url;
-				ws.Timeout = time;
+				ws.Timeout = timeout;
 
 
 				data[Result] = ws.SubmitChangeTicketWithWorkflowTrackingID(workflowTrackingId,changeRequest);
