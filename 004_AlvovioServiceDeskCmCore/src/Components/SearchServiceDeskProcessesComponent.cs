@@ -246,9 +246,9 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
 
             // If all three search flags are false the where set is empty, and what the exchange
             // returns then depends on it.
-            var incidentExchanges = incidentExchange.GetObjectsWhere(typeof(IncidentTicket), whereSetIncidents);
+            var incidentResults = incidentExchange.GetObjectsWhere(typeof(IncidentTicket), whereSetIncidents);
 
-            var incidents = incidentExchanges.Cast<IncidentTicket>();
+            var incidents = incidentResults.Cast<IncidentTicket>();
 
             List<ServiceDeskProcessData> retVal = new List<ServiceDeskProcessData>();
             foreach (IncidentTicket incident in incidents)
@@ -300,10 +300,10 @@ namespace Alvovio.ServiceDesk.Cm.Core.Components
             }
 
             IMessageExchange exchange = MessageExchangeFactory.GetExchange(this.ExchangeName);
-            var problemExchange = exchange.Get(typeof(ProblemTicket), queries.ToArray(), MessageQueryType.Exact);
+            var problemMessages = exchange.Get(typeof(ProblemTicket), queries.ToArray(), MessageQueryType.Exact);
 
             var retVal = new List<ServiceDeskProcessData>();
-            foreach (Message message in problemExchange)
+            foreach (Message message in problemMessages)
             {
                 // Messages with no payload are skipped, and only payloads of exactly ProblemTicket
                 // are kept; subclasses fail the exact type check.
