@@ -96,7 +96,7 @@ namespace Alvovio.ServiceDesk.Im.Core
         {
             // If several assignments share a TaskId, only the first returned is used. Returns null
             // when none match.
-            var field = new FieldWhereCondition("TaskId", MessageQueryAttributeQueryType.Equual, taskId);
+            var field = new FieldWhereCondition("TaskId", MessageQueryAttributeQueryType.Equals, taskId);
 
             var results = this._mq.GetObjectsWhere(typeof(SubTaskAssignment), field);
 
@@ -117,7 +117,7 @@ namespace Alvovio.ServiceDesk.Im.Core
         public IncidentTicket GetIncidentTicketBySessionId(string sessionId)
         {
             // First match only; returns null when no ticket has this SessionId.
-            WhereCondition condition = new FieldWhereCondition("SessionId", MessageQueryAttributeQueryType.Equual, sessionId);
+            WhereCondition condition = new FieldWhereCondition("SessionId", MessageQueryAttributeQueryType.Equals, sessionId);
             var results = this._mq.GetObjectsWhere(typeof(IncidentTicket), condition);
             if (results != null && results.Length > 0)
             {
@@ -129,9 +129,9 @@ namespace Alvovio.ServiceDesk.Im.Core
 
         public IEnumerable<SubTaskAssignment> ListSubTaskAssignmentsForIncident(string incidentTicketId)
         {
-            WhereCondition qCField = new FieldWhereCondition("IncidentTicketId", MessageQueryAttributeQueryType.Equual, incidentTicketId);
+            WhereCondition qCField = new FieldWhereCondition("IncidentTicketId", MessageQueryAttributeQueryType.Equals, incidentTicketId);
             // Only open assignments are listed. Closed ones never appear in this result.
-            WhereCondition taskField = new FieldWhereCondition("TaskIsClosed", MessageQueryAttributeQueryType.Equual, false);
+            WhereCondition taskField = new FieldWhereCondition("TaskIsClosed", MessageQueryAttributeQueryType.Equals, false);
             return this._mq.GetObjectsWhere(typeof(SubTaskAssignment), qCField, taskField).Cast<SubTaskAssignment>();
         }
 
@@ -193,7 +193,7 @@ namespace Alvovio.ServiceDesk.Im.Core
         public SubTaskAssignment GetSubTaskAssignmentByTaskId(string taskId)
         {
             // First match only; returns null when no assignment has this TaskId.
-            var field = new FieldWhereCondition("TaskId", MessageQueryAttributeQueryType.Equual, taskId);
+            var field = new FieldWhereCondition("TaskId", MessageQueryAttributeQueryType.Equals, taskId);
 
             var results = this._mq.GetObjectsWhere(typeof(SubTaskAssignment), field);
             if (results != null && results.Length > 0)
@@ -229,7 +229,7 @@ namespace Alvovio.ServiceDesk.Im.Core
         {
             // First match by exact name; returns null when none exists. The duplicate check in
             // CreateOrUpdateIncidentTemplate relies on this.
-            WhereCondition condition = new FieldWhereCondition("TemplateName", MessageQueryAttributeQueryType.Equual, templateName);
+            WhereCondition condition = new FieldWhereCondition("TemplateName", MessageQueryAttributeQueryType.Equals, templateName);
             var results = this._mq.GetObjectsWhere(typeof(IncidentTemplate), condition);
             if (results != null && results.Length > 0)
             {
@@ -286,14 +286,14 @@ namespace Alvovio.ServiceDesk.Im.Core
 
         public IEnumerable<Alvovio.ServiceDesk.Im.Core.DataTypes.ServiceQueueGroupMap> ListSecurityGroupsForServiceQueue(string serviceQueueId)
         {
-            WhereCondition qCField = new FieldWhereCondition("ImServiceQueueId", MessageQueryAttributeQueryType.Equual, serviceQueueId);
+            WhereCondition qCField = new FieldWhereCondition("ImServiceQueueId", MessageQueryAttributeQueryType.Equals, serviceQueueId);
             return this._mq.GetObjectsWhere(typeof(Alvovio.ServiceDesk.Im.Core.DataTypes.ServiceQueueGroupMap), qCField).Cast<Alvovio.ServiceDesk.Im.Core.DataTypes.ServiceQueueGroupMap>();
         }
 
         public IEnumerable<IncidentTicket> ListIncidentsInServiceQueue(string serviceQueueId)
         {
             // Matches on queue id, not the queue name stored on the ticket.
-            WhereCondition queCond = new FieldWhereCondition("CurrentlyAssignedQueueId", MessageQueryAttributeQueryType.Equual, serviceQueueId);
+            WhereCondition queCond = new FieldWhereCondition("CurrentlyAssignedQueueId", MessageQueryAttributeQueryType.Equals, serviceQueueId);
             return this._mq.GetObjectsWhere(typeof(IncidentTicket), queCond).Cast<IncidentTicket>();
         }
 
@@ -312,7 +312,7 @@ namespace Alvovio.ServiceDesk.Im.Core
         public ServiceQueue GetServiceQueueByName(string queName)
         {
             // First queue with this exact name, or null.
-            WhereCondition qCField = new FieldWhereCondition("QueueName", MessageQueryAttributeQueryType.Equual, queName);
+            WhereCondition qCField = new FieldWhereCondition("QueueName", MessageQueryAttributeQueryType.Equals, queName);
             var results = this._mq.GetObjectsWhere(typeof(ServiceQueue), qCField);
             if (results != null && results.Length > 0)
             {
@@ -383,27 +383,27 @@ namespace Alvovio.ServiceDesk.Im.Core
 
             //Join contact association
             var joinContactAssociation = new JoinSelectStatement.TableDefinition("ReportProcessContact", "rpc");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.Inner, joinContactAssociation, new AndWhereSet(new FieldToFieldWhereCondition("it.SessionId", "rpc.SessionID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.Inner, joinContactAssociation, new AndWhereSet(new FieldToFieldWhereCondition("it.SessionId", "rpc.SessionID", MessageQueryAttributeQueryType.Equals))));
 
             //Join reference association
             var joinReferenceAssociation = new JoinSelectStatement.TableDefinition("ReportProcessReference", "rpr");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.Inner, joinReferenceAssociation, new AndWhereSet(new FieldToFieldWhereCondition("it.SessionId", "rpr.SessionID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.Inner, joinReferenceAssociation, new AndWhereSet(new FieldToFieldWhereCondition("it.SessionId", "rpr.SessionID", MessageQueryAttributeQueryType.Equals))));
 
             //Join user
             var joinUser = new JoinSelectStatement.TableDefinition("[User]", "usr");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinUser, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "usr.UserID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinUser, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "usr.UserID", MessageQueryAttributeQueryType.Equals))));
 
             //Join group
             var joinGroup = new JoinSelectStatement.TableDefinition("[Group]", "grp");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinGroup, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "grp.GroupID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinGroup, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "grp.GroupID", MessageQueryAttributeQueryType.Equals))));
 
             //Join organization
             var joinOrganization = new JoinSelectStatement.TableDefinition("OrganizationUnit", "org");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinOrganization, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "org.OrganizationUnitID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinOrganization, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "org.OrganizationUnitID", MessageQueryAttributeQueryType.Equals))));
 
             //Join permission
             var joinPermission = new JoinSelectStatement.TableDefinition("Permission", "per");
-            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinPermission, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "per.PermissionID", MessageQueryAttributeQueryType.Equual))));
+            query.JoinList.Add(new JoinSelectStatement.JoinDefinition(JoinSelectStatement.JoinType.LeftOuter, joinPermission, new AndWhereSet(new FieldToFieldWhereCondition("rpc.ReferenceID", "per.PermissionID", MessageQueryAttributeQueryType.Equals))));
 
             var textSearchFields = new OrWhereSet();
             if (searchTitle)
@@ -550,13 +550,13 @@ namespace Alvovio.ServiceDesk.Im.Core
         public IEnumerable<SubTaskTemplate> GetSubTaskTemplateByName(string name)
         {
             // Names are not unique for subtask templates, so every match is returned.
-            WhereCondition qCField = new FieldWhereCondition("TemplateName", MessageQueryAttributeQueryType.Equual, name);
+            WhereCondition qCField = new FieldWhereCondition("TemplateName", MessageQueryAttributeQueryType.Equals, name);
             return this._mq.GetObjectsWhere(typeof(SubTaskTemplate), qCField).Cast<SubTaskTemplate>();
         }
 
         public IEnumerable<SubTaskAssignment> ListSubTaskAssignmentsForIncidentSubtaskTemplate(string templateId)
         {
-            WhereCondition qCField = new FieldWhereCondition("SubTaskTemplateId", MessageQueryAttributeQueryType.Equual, templateId);
+            WhereCondition qCField = new FieldWhereCondition("SubTaskTemplateId", MessageQueryAttributeQueryType.Equals, templateId);
             return this._mq.GetObjectsWhere(typeof(SubTaskAssignment), qCField).Cast<SubTaskAssignment>();
         }
 

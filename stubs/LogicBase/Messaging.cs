@@ -111,7 +111,6 @@ namespace LogicBase.Core.Messaging
 	public enum MessageQueryAttributeQueryType
 	{
 		EQUALS = 0,
-		Equual = 0,
 		Equals = 0,
 		/// <summary>Different, with SQL's rule: a NULL column does not match.</summary>
 		NotEqual = 1,
