@@ -12,7 +12,7 @@ namespace Alvovio.ServiceDesk.Im.Core.IncidentManagementService {
     // XML namespace of the service: "urn:SD.IncidentManagementSimple/";
     // each SOAPAction is that namespace followed by the operation name.
     // InvokeOnTicketEditedRulesetAndReturnPIDCompletedEventArgs lives in
-    // Solution.Im.Core-IncidentManagementService.Reference.cs.
+    // InvokeOnTicketEditedRulesetAndReturnPIDCompletedEventArgs.cs.
     // 
 
     /// <remarks/>
