@@ -48,7 +48,7 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         /// Default timeout of 10000 is passed to the proxy's Timeout, which for web service proxies
         /// is in milliseconds.
         /// </summary>
-        private VariableOrValueDataType _Timeout = new VariableOrValueDataType(typeof(int), (object)10000);
+        private VariableOrValueDataType _Timeout = new VariableOrValueDataType(typeof(int), 10000);
 
         [VariableType(typeof(int), false, false)]
         [Category("Connection")]
@@ -114,7 +114,7 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
                 }
                 
                 // URL and timeout are set on the proxy on each run, before the call.
-                IncidentManagement imService = (IncidentManagement) ProxyFactory.GetProxy(typeof (IncidentManagement), (IProxySecurityProvider)securityToken);
+                IncidentManagement imService = (IncidentManagement) ProxyFactory.GetProxy(typeof (IncidentManagement), securityToken);
                 imService.Url = urlString;
                 imService.Timeout = timeout;
                 imService.InvokeOnTicketEditedRuleset(sessionId);

@@ -122,24 +122,24 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         /// edits changes nothing.
         /// </summary>
         private VariableOrValueDataType closeCodeParameterName =
-            new VariableOrValueDataType(typeof(string), (object)"close");
+            new VariableOrValueDataType(typeof(string), "close");
 
         private VariableOrValueDataType closeCodeParameterValue = new VariableOrValueDataType(typeof(string));
 
         private string errorMessage = "CallbackErrorMessage";
 
         private VariableOrValueDataType externalRefIDParameterName =
-            new VariableOrValueDataType(typeof(string), (object)"refid");
+            new VariableOrValueDataType(typeof(string), "refid");
 
         private VariableOrValueDataType externalRefIDParameterValue = new VariableOrValueDataType(typeof(string));
 
         private VariableOrValueDataType incidentIDParameterName =
-            new VariableOrValueDataType(typeof(string), (object)"incid");
+            new VariableOrValueDataType(typeof(string), "incid");
 
         private VariableOrValueDataType incidentIDParameterValue = new VariableOrValueDataType(typeof(string));
 
         private VariableOrValueDataType methodNameToCallback =
-            new VariableOrValueDataType(typeof(string), (object)"IncidentClosed");
+            new VariableOrValueDataType(typeof(string), "IncidentClosed");
 
         private bool overrideMethodName;
 

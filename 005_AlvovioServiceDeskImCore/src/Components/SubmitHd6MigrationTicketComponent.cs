@@ -756,7 +756,7 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
 
                 // The proxy type must match the one named in typeof, because the factory result is
                 // cast to Hd6MigrationService. A mismatch raises InvalidCastException here.
-                Hd6MigrationService proxy = (Hd6MigrationService)ProxyFactory.GetProxy(typeof(Hd6MigrationService), (IProxySecurityProvider)securityToken);
+                Hd6MigrationService proxy = (Hd6MigrationService)ProxyFactory.GetProxy(typeof(Hd6MigrationService), securityToken);
                 proxy.Url = url;
                 // Timeout is in milliseconds as SoapHttpClientProtocol defines it. The default of
                 // 10000 allows 10 seconds per call.
