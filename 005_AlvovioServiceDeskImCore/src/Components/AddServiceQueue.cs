@@ -39,8 +39,8 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         public override void DoRun(IncidentManagementDataService imDataService, IData data)
         {
             // Reads the queue from either a workflow variable or a fixed value, as configured.
-            ServiceQueue temp = ServiceQueue.GetValue<ServiceQueue>(data);
-            imDataService.CreateOrUpdateServiceQueue(temp);
+            ServiceQueue queue = ServiceQueue.GetValue<ServiceQueue>(data);
+            imDataService.CreateOrUpdateServiceQueue(queue);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
   [ComponentCategory("Alvovio.ServiceDesk.Customer Survey")]
   public abstract class CustomerSurveyProcessComponent : AbstractSinglePathProcessComponent
   {
-    public abstract void DoRun(CustomerSurveyDataService rDataService, IData data);
+    public abstract void DoRun(CustomerSurveyDataService surveyDataService, IData data);
     
     #region Storage Properties
     

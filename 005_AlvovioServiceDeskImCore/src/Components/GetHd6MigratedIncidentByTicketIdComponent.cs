@@ -47,8 +47,8 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         public override void DoRun(Hd6MigratedIncidentDataService migrationDataService, IData data)
         {
             // The ticket id is resolved from the current data, then looked up by HD6 ticket id.
-            string sessionId = TicketId.GetString(data);
-            data[Hd6IncidentVariable] = migrationDataService.GetHelpdesk6IncidentTicketByTicketId(sessionId);
+            string ticketId = TicketId.GetString(data);
+            data[Hd6IncidentVariable] = migrationDataService.GetHelpdesk6IncidentTicketByTicketId(ticketId);
         }
 
         /// <summary>

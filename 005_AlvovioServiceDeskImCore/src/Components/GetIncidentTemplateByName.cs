@@ -47,10 +47,10 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         public override void DoRun(IncidentManagementDataService imDataService, IData data)
         {
             // The name is resolved from the current data; it may be a literal or a bound variable.
-            string Name = TemplateName.GetString(data);
+            string templateName = TemplateName.GetString(data);
             // The service result is stored without checks, so later steps must deal with a
             // template that was not found.
-            data[TemplateVariable] = imDataService.GetIncidentTemplateByName(Name);
+            data[TemplateVariable] = imDataService.GetIncidentTemplateByName(templateName);
         }
 
         /// <summary>

@@ -44,9 +44,9 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         public override void DoRun(IncidentManagementDataService imDataService, IData data)
         {
             // The ticket id is resolved per run, so a bound variable gives its current value.
-            string TicketID = IncidentRequestId.GetString(data);
+            string ticketId = IncidentRequestId.GetString(data);
             // The returned ticket is stored unchecked; a missing ticket is not reported here.
-            data[IncidentRequestVariable] = imDataService.GetIncidentTicketById(TicketID);
+            data[IncidentRequestVariable] = imDataService.GetIncidentTicketById(ticketId);
         }
 
         /// <summary>

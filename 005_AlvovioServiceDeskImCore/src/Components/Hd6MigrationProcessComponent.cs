@@ -49,7 +49,7 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         /// <summary>
         /// Subclasses do the lookup here; Run has already set the exchange on the service.
         /// </summary>
-        public abstract void DoRun(Hd6MigratedIncidentDataService rDataService, IData data);
+        public abstract void DoRun(Hd6MigratedIncidentDataService migrationDataService, IData data);
 
         public override void WriteToStream(ObjectWriteStream info)
         {

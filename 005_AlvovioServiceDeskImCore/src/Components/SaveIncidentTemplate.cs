@@ -42,8 +42,8 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
 
         public override void DoRun(IncidentManagementDataService imDataService, IData data)
         {
-            var ticket = Template.GetValue<IncidentTemplate>(data);
-            imDataService.CreateOrUpdateIncidentTemplate(ticket);
+            var template = Template.GetValue<IncidentTemplate>(data);
+            imDataService.CreateOrUpdateIncidentTemplate(template);
         }
     }
 

@@ -32,8 +32,8 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         /// </summary>
         public override void DoRun(RemediationDataService rDataService, IData data)
         {
-            var ticket = RemediationRequest.GetValue<RemediationRequest>(data);
-            rDataService.CreateOrUpdateRemediationRequest(ticket);
+            var request = RemediationRequest.GetValue<RemediationRequest>(data);
+            rDataService.CreateOrUpdateRemediationRequest(request);
         }
 
         /// <summary>

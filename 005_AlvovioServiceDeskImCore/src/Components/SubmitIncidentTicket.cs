@@ -217,19 +217,19 @@ namespace Alvovio.ServiceDesk.Im.Core.Components {
                 proxy.Url = urlValue;
                 proxy.Timeout = timeoutValue;
 
-                Alvovio.ServiceDesk.Im.Core.IncidentManagementService.TrackingIDAndProcessID retObj = proxy.SubmitIncidentAndReturnPID(newIncRequest);
+                Alvovio.ServiceDesk.Im.Core.IncidentManagementService.TrackingIDAndProcessID reply = proxy.SubmitIncidentAndReturnPID(newIncRequest);
                 // On a null reply neither output variable is written, so the variables keep
                 // whatever value they had before.
-                if (retObj != null)
+                if (reply != null)
                 {
-                    data[Result] = retObj.WorkflowTrackingID;
+                    data[Result] = reply.WorkflowTrackingID;
 
                     // Copies the process id onto the input ticket object, so later readers of that
                     // same object see it.
-                    newIncRequest.ProcessId = retObj.ProcessID;
+                    newIncRequest.ProcessId = reply.ProcessID;
                     if (_returnPID)
                     {
-                        data[ProcessIDResult] = retObj.ProcessID;
+                        data[ProcessIDResult] = reply.ProcessID;
                     }
                 }
 

@@ -199,10 +199,10 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
                 proxy.Url = urlValue;
                 proxy.Timeout = timeoutValue;
                 // The service's string reply is stored in Result.
-                string retObj = proxy.SubmitIncidentWithWorkflowTrackingID(trackingId, newIncRequest);
+                string reply = proxy.SubmitIncidentWithWorkflowTrackingID(trackingId, newIncRequest);
                 // A null reply leaves the Result variable untouched.
-                if (retObj != null)
-                    data[Result] = retObj;
+                if (reply != null)
+                    data[Result] = reply;
 
                 if (IsDebugEnabled)
                     LogDebug(data, "done!");
