@@ -129,10 +129,10 @@ namespace Alvovio.ServiceDesk.Im.Core
 
         public IEnumerable<SubTaskAssignment> ListSubTaskAssignmentsForIncident(string incidentTicketId)
         {
-            WhereCondition qCField = new FieldWhereCondition("IncidentTicketId", MessageQueryAttributeQueryType.Equals, incidentTicketId);
+            WhereCondition incidentCondition = new FieldWhereCondition("IncidentTicketId", MessageQueryAttributeQueryType.Equals, incidentTicketId);
             // Only open assignments are listed. Closed ones never appear in this result.
-            WhereCondition taskField = new FieldWhereCondition("TaskIsClosed", MessageQueryAttributeQueryType.Equals, false);
-            return this._mq.GetObjectsWhere(typeof(SubTaskAssignment), qCField, taskField).Cast<SubTaskAssignment>();
+            WhereCondition openCondition = new FieldWhereCondition("TaskIsClosed", MessageQueryAttributeQueryType.Equals, false);
+            return this._mq.GetObjectsWhere(typeof(SubTaskAssignment), incidentCondition, openCondition).Cast<SubTaskAssignment>();
         }
 
         public void CreateSubtaskAssignment(IncidentTicket incidentTicket, SubTaskAssignment assignment)
@@ -261,9 +261,7 @@ namespace Alvovio.ServiceDesk.Im.Core
                 }
             }
 
-            string[] groupings = groupingsList.ToArray();
-
-            return groupings;
+            return groupingsList.ToArray();
         }
 
         public void DeleteIncidentTemplate(string templateId)
@@ -286,15 +284,15 @@ namespace Alvovio.ServiceDesk.Im.Core
 
         public IEnumerable<Alvovio.ServiceDesk.Im.Core.DataTypes.ServiceQueueGroupMap> ListSecurityGroupsForServiceQueue(string serviceQueueId)
         {
-            WhereCondition qCField = new FieldWhereCondition("ImServiceQueueId", MessageQueryAttributeQueryType.Equals, serviceQueueId);
-            return this._mq.GetObjectsWhere(typeof(Alvovio.ServiceDesk.Im.Core.DataTypes.ServiceQueueGroupMap), qCField).Cast<Alvovio.ServiceDesk.Im.Core.DataTypes.ServiceQueueGroupMap>();
+            WhereCondition queueCondition = new FieldWhereCondition("ImServiceQueueId", MessageQueryAttributeQueryType.Equals, serviceQueueId);
+            return this._mq.GetObjectsWhere(typeof(Alvovio.ServiceDesk.Im.Core.DataTypes.ServiceQueueGroupMap), queueCondition).Cast<Alvovio.ServiceDesk.Im.Core.DataTypes.ServiceQueueGroupMap>();
         }
 
         public IEnumerable<IncidentTicket> ListIncidentsInServiceQueue(string serviceQueueId)
         {
             // Matches on queue id, not the queue name stored on the ticket.
-            WhereCondition queCond = new FieldWhereCondition("CurrentlyAssignedQueueId", MessageQueryAttributeQueryType.Equals, serviceQueueId);
-            return this._mq.GetObjectsWhere(typeof(IncidentTicket), queCond).Cast<IncidentTicket>();
+            WhereCondition queueCondition = new FieldWhereCondition("CurrentlyAssignedQueueId", MessageQueryAttributeQueryType.Equals, serviceQueueId);
+            return this._mq.GetObjectsWhere(typeof(IncidentTicket), queueCondition).Cast<IncidentTicket>();
         }
 
         public void DeleteServiceQueue(string serviceQueueID)
@@ -312,8 +310,8 @@ namespace Alvovio.ServiceDesk.Im.Core
         public ServiceQueue GetServiceQueueByName(string queName)
         {
             // First queue with this exact name, or null.
-            WhereCondition qCField = new FieldWhereCondition("QueueName", MessageQueryAttributeQueryType.Equals, queName);
-            var results = this._mq.GetObjectsWhere(typeof(ServiceQueue), qCField);
+            WhereCondition nameCondition = new FieldWhereCondition("QueueName", MessageQueryAttributeQueryType.Equals, queName);
+            var results = this._mq.GetObjectsWhere(typeof(ServiceQueue), nameCondition);
             if (results != null && results.Length > 0)
             {
                 return results.GetValue(0) as ServiceQueue;
@@ -355,21 +353,21 @@ namespace Alvovio.ServiceDesk.Im.Core
             if (string.IsNullOrEmpty(searchText))
                 return null;
 
-            var usr = new AndWhereSet();
+            var searchConditions = new AndWhereSet();
             var orSearchSet = new OrWhereSet();
             orSearchSet.WhereConditions.Add(new FieldWhereCondition("IncidentName", MessageQueryAttributeQueryType.Like, searchText));
             orSearchSet.WhereConditions.Add(new FieldWhereCondition("IncidentDescription", MessageQueryAttributeQueryType.Like, searchText));
             orSearchSet.WhereConditions.Add(new FieldWhereCondition("ProcessId", MessageQueryAttributeQueryType.Like, searchText));
             // The OR set of text matches is ANDed with the status conditions added next.
-            usr.WhereConditions.Add(orSearchSet);
+            searchConditions.WhereConditions.Add(orSearchSet);
             //We get rid of any closed items for now..
-            usr.WhereConditions.Add(new FieldWhereCondition("TicketStatus", MessageQueryAttributeQueryType.NotEqual, "Closed"));
+            searchConditions.WhereConditions.Add(new FieldWhereCondition("TicketStatus", MessageQueryAttributeQueryType.NotEqual, "Closed"));
             // Resolved tickets are excluded as well as Closed ones. Both conditions must hold, so
             // a ticket is kept only when its status is neither value.
-            usr.WhereConditions.Add(new FieldWhereCondition("TicketStatus", MessageQueryAttributeQueryType.NotEqual, "Resolved"));
+            searchConditions.WhereConditions.Add(new FieldWhereCondition("TicketStatus", MessageQueryAttributeQueryType.NotEqual, "Resolved"));
 
             // limit caps the number of tickets returned.
-            return _mq.GetObjectsWhere(typeof(IncidentTicket), usr.WhereConditions.ToArray(), limit).Cast<IncidentTicket>().ToArray();
+            return _mq.GetObjectsWhere(typeof(IncidentTicket), searchConditions.WhereConditions.ToArray(), limit).Cast<IncidentTicket>().ToArray();
         }
 
         public IncidentTicket[] SearchIncidentsAdvanced(string searchText, bool searchTitle, bool searchDescription, bool searchResolution, bool assignedToMe, string contactsInclude, string location, string department, string referencesInclude, string status, string incidentType, string currentQueueName, string classificationIncludesText)
@@ -496,8 +494,8 @@ namespace Alvovio.ServiceDesk.Im.Core
                     // Each join can repeat a ticket row. For example, a ticket with 2 contact rows
                     // and 3 reference rows comes back 6 times, so later rows with an already-seen
                     // SessionId are skipped, ignoring case.
-                    var thisIncidentId = (string)results["SessionId"];
-                    if (incidents.Any(i => i.SessionId.Equals(thisIncidentId, StringComparison.InvariantCultureIgnoreCase)))
+                    var thisSessionId = (string)results["SessionId"];
+                    if (incidents.Any(i => i.SessionId.Equals(thisSessionId, StringComparison.InvariantCultureIgnoreCase)))
                         //This is because we don't de-dup SessionIDs
                         continue;
 
@@ -550,14 +548,14 @@ namespace Alvovio.ServiceDesk.Im.Core
         public IEnumerable<SubTaskTemplate> GetSubTaskTemplateByName(string name)
         {
             // Names are not unique for subtask templates, so every match is returned.
-            WhereCondition qCField = new FieldWhereCondition("TemplateName", MessageQueryAttributeQueryType.Equals, name);
-            return this._mq.GetObjectsWhere(typeof(SubTaskTemplate), qCField).Cast<SubTaskTemplate>();
+            WhereCondition nameCondition = new FieldWhereCondition("TemplateName", MessageQueryAttributeQueryType.Equals, name);
+            return this._mq.GetObjectsWhere(typeof(SubTaskTemplate), nameCondition).Cast<SubTaskTemplate>();
         }
 
         public IEnumerable<SubTaskAssignment> ListSubTaskAssignmentsForIncidentSubtaskTemplate(string templateId)
         {
-            WhereCondition qCField = new FieldWhereCondition("SubTaskTemplateId", MessageQueryAttributeQueryType.Equals, templateId);
-            return this._mq.GetObjectsWhere(typeof(SubTaskAssignment), qCField).Cast<SubTaskAssignment>();
+            WhereCondition templateCondition = new FieldWhereCondition("SubTaskTemplateId", MessageQueryAttributeQueryType.Equals, templateId);
+            return this._mq.GetObjectsWhere(typeof(SubTaskAssignment), templateCondition).Cast<SubTaskAssignment>();
         }
 
         #endregion
