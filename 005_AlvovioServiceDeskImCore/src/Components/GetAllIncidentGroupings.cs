@@ -37,8 +37,7 @@ namespace Alvovio.ServiceDesk.Im.Core.Components
         {
             string[] results = imDataService.GetAllIncidentGroupings();
 
-            var loadedGroups = from s in results select s;
-            var groupCount = loadedGroups.Count();
+            var groupCount = results.Count();
 
             if (groupCount > 0)
             {
