@@ -1,5 +1,5 @@
-// The 004 and 005 jobs that call the Process Manager's services: change tasks, CAB voting,
-// related processes, time translation, incident subtasks and the priority rule.
+// The Change and Incident Management jobs that call the Process Manager's services: change
+// tasks, CAB voting, related processes, time translation, incident subtasks and the priority rule.
 using System;
 using System.IO;
 using System.Linq;

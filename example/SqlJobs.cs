@@ -1,6 +1,6 @@
-// The SQL steps of 002 and 003 against the SQL Server stand-in: seeds a few Process Manager rows,
-// then searches, finds and cleans with the connection string GetConnectionString left in
-// "connectionString", as a workflow chains them.
+// The SQL steps of sd.SqlQuery and BulkClosureTicket against the SQL Server stand-in: seeds a
+// few Process Manager rows, then searches, finds and cleans with the connection string
+// GetConnectionString left in "connectionString", as a workflow chains them.
 using System;
 using System.Data.SqlClient;
 using BulkClosureTicket.SqlQuery;

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace LogicBaseComponents.Tests
 {
-	/// <summary>The 004 and 005 jobs that call the Process Manager's services, and the rules they rest on.</summary>
+	/// <summary>The Change and Incident Management jobs that call the Process Manager's services, and the rules they rest on.</summary>
 	public class ProcessManagerTests
 	{
 		private static VariableOrValueDataType Value(object value) { return new VariableOrValueDataType(value.GetType()) { Value = value }; }

@@ -14,7 +14,7 @@ using Ticket = BulkClosureTicket.SqlQuery.BulkClosureTicket;
 
 namespace LogicBaseComponents.Tests
 {
-	/// <summary>The SQL steps of 002 and 003 against the SQL Server stand-in (local.orm).</summary>
+	/// <summary>The SQL steps of sd.SqlQuery and BulkClosureTicket against the SQL Server stand-in (local.orm).</summary>
 	public class SqlJobTests
 	{
 		static readonly string Db = ConfigurationManager.ConnectionStrings["local.orm"].ConnectionString;
